@@ -1,7 +1,6 @@
 using CefSharp;
 using HockeyApp;
 using MahApps.Metro.Controls;
-using Desktop.Models.Partial;
 using Newtonsoft.Json.Linq;
 using Squirrel;
 using System;
@@ -23,7 +22,6 @@ using System.Drawing.Imaging;
 using System.Windows.Threading;
 using static Desktop.Win32;
 using Hardcodet.Wpf.TaskbarNotification;
-using Desktop.Models.Initial;
 using System.Windows.Shell;
 using Application = System.Windows.Forms.Application;
 using MessageBox = System.Windows.Forms.MessageBox;
@@ -690,7 +688,7 @@ namespace Desktop
                     if (syncer.User.UserId != window.UserId)
                     {
                         var queuedMessages = syncer.GetLinkedAccountInitializationData(false);
-                        window.ToJsMessage(queuedMessages);
+                        window.ToJsMessage(queuedMessages, false);
                     }
                 }
             }
@@ -705,7 +703,7 @@ namespace Desktop
                     {
                         if (window.UserId == userId)
                         {
-                            window.ToJsMessage(messagePbLiteBase64);
+                            window.ToJsMessage(messagePbLiteBase64, false);
                         }
                     }
                 }
@@ -762,7 +760,7 @@ namespace Desktop
                     {
                         if (window.UserId == userId)
                         {
-                            window.ToJsMessage(messagePbLiteBase64);
+                            window.ToJsMessage(messagePbLiteBase64, false);
                         }
                     }
                 }
@@ -778,7 +776,7 @@ namespace Desktop
                     {
                         if (window.UserId != null && window.UserId != userId)
                         {
-                            window.ToJsMessage(messagePbLiteBase64);
+                            window.ToJsMessage(messagePbLiteBase64, false);
                         }
                     }
                 }
@@ -856,7 +854,7 @@ namespace Desktop
             {
                 return false;
             }
-            int procId;
+            uint procId;
             User32.GetWindowThreadProcessId(activatedHandle, out procId);
             int thisProcId = Process.GetCurrentProcess().Id;
             return procId == thisProcId;
@@ -973,7 +971,7 @@ namespace Desktop
                     try
                     {
                         ReleaseEntry release = await manager.UpdateApp();
-                        return release != null ? AppUpdateResult.Success : AppUpdateResult.NoUpdate;
+                        return release != null ? AppUpdateResult.Success : AppUpdateResult.UpToDate;
                     }
                     catch (Exception e)
                     {
@@ -1204,7 +1202,7 @@ namespace Desktop
 
         public void SetForegroundObject(string id, string title)
         {
-            if (id == null || title == null || Ids.GetType(id) != ApiClient.ObjectType.THREAD)
+            if (id == null || title == null || Ids.GetType(id) != Ids.THREAD)
             {
                 return;
             }
@@ -1395,11 +1393,11 @@ namespace Desktop
                         }
                         Registry.RemoveProgId();
 
-                        // We need to send WM_EXIT_QUIP to every instance of Quip so that they can clear setup registry entries before we
+                        // We need to send WM_EXIT_JALTETRA to every instance of the app so that they can clear setup registry entries before we
                         // try and delete the directory using UAC-less mechanisms.
                         User32.PostMessage(
                             (IntPtr)User32.HWND_BROADCAST,
-                            Win32.WM_EXIT_QUIP,
+                            Win32.WM_EXIT_JALTETRA,
                             IntPtr.Zero,
                             IntPtr.Zero);
                         Thread.Sleep(5000);
@@ -1511,7 +1509,7 @@ namespace Desktop
                 // If we cannot own the mutex, activate the running instance of Quip.
                 User32.PostMessage(
                     (IntPtr)User32.HWND_BROADCAST,
-                    Win32.WM_ACTIVATE_QUIP,
+                    Win32.WM_ACTIVATE_JALTETRA,
                     IntPtr.Zero,
                     IntPtr.Zero);
                 return;

@@ -170,7 +170,7 @@ namespace Desktop
             // PostMessage with HWND_BROADCAST queues the message for every top-level window and
             // returns at once. Any resulting failure therefore happens later, while that message
             // is handled, not inside this click.
-            Win32.User32.PostMessage(new IntPtr(Win32.HWND_BROADCAST), Win32.WM_CRASH_JALTETRA, IntPtr.Zero, IntPtr.Zero);
+            Win32.User32.PostMessage(new IntPtr(Win32.User32.HWND_BROADCAST), Win32.WM_CRASH_JALTETRA, IntPtr.Zero, IntPtr.Zero);
         }
     }
 }

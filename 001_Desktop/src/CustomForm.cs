@@ -17,7 +17,7 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows.Forms;
 using Desktop.Properties;
-using Win32;
+using static Desktop.Win32;
 using Point = System.Drawing.Point;
 using Rectangle = System.Drawing.Rectangle;
 using Region = System.Drawing.Region;
@@ -1345,7 +1345,7 @@ namespace Desktop
             };
 
             if (!User32.TrackMouseEvent(ref tme))
-                Logging.Error(string.Format("TrackMouseEvent: {0}", Win32.Win32.GetLastError()));
+                Logging.Error(string.Format("TrackMouseEvent: {0}", Marshal.GetLastWin32Error()));
         }
 
         private static int _sMessageId;

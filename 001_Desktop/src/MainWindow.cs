@@ -26,7 +26,6 @@ using System.Windows.Forms;
 using System.Windows.Threading;
 using System.Windows.Forms.Integration;
 using Desktop.Properties;
-using Desktop.StorageSystem;
 using Desktop.WebViewHandlers;
 using MahApps.Metro.Controls;
 using Application = System.Windows.Application;
@@ -538,7 +537,7 @@ namespace Desktop
 
         /// <summary>
         /// Called by the request handler with the signed-in user, or with null when sign-in failed.
-        /// A non-None status from InitializeSyncer is handed to the controller, and the window is
+        /// A non-OK status from InitializeSyncer is handed to the controller, and the window is
         /// left as it is.
         /// </summary>
         private void Login(User user)
@@ -548,7 +547,7 @@ namespace Desktop
             if (user != null)
             {
                 var initStatus = ApplicationController.Instance.InitializeSyncer(user);
-                if (initStatus != ApplicationBridge.InitStatus.None)
+                if (initStatus != ApplicationBridge.InitStatus.OK)
                 {
                     ApplicationController.Instance.HandleSyncerInitError(user, initStatus);
                     return;
@@ -837,7 +836,7 @@ namespace Desktop
             {
                 if (Syncer != null)
                 {
-                    Syncer.EnterForeground();
+                    Syncer.EnterForeground(false);
                     // After a successful download, LoadContent(false) takes the app branch when
                     // the database is no longer empty.
                     LoadContent(false);
@@ -855,7 +854,7 @@ namespace Desktop
                 }
                 else
                 {
-                    ApplicationController.Instance.SignOut();
+                    ApplicationController.Instance.SignOut(false);
                 }
             }
             else
@@ -1109,7 +1108,7 @@ namespace Desktop
                     // thread type.
                     var findItem = new MenuItem(Localization._("Find [menu bar item]"))
                     {
-                        Enabled = (ForegroundObjectId != null) && (Ids.GetType(ForegroundObjectId) == Ids.Type.Thread),
+                        Enabled = (ForegroundObjectId != null) && (Ids.GetType(ForegroundObjectId) == Ids.THREAD),
                     };
                     contextMenu.MenuItems.Add(findItem);
                     findItem.MenuItems.Add(new MenuItem(Localization._("Find… [menu bar item]") + "\tCtrl+F", EditMenu_FindClick));
@@ -1928,7 +1927,7 @@ namespace Desktop
                                           Bounds.Y + Bounds.Height / 2,
                                           Bounds.Width + 17,
                                           Bounds.Height / 2 + 8,
-                                          Win32.SWP_NOZORDER
+                                          Win32.User32.SWP_NOZORDER
                     );
             }
             else

@@ -114,7 +114,7 @@ namespace Desktop {
                 var syncer = ApplicationController.Instance.GetSyncerForUserId(RecipientId);
                 ApplicationController.Instance.NewWindowForSyncer(syncer,
                     ObjectId, SecretPath,
-                    highlightComment: false);
+                    openSignalsBell: false);
             } else {
                 // Found a window to foreground
                 Win32.User32.SetForegroundWindow(windowHandle);

@@ -7,7 +7,6 @@
  * allow-list, and the dialog handler subclasses this class to reuse the proxy rewrite.
  */
 using CefSharp;
-using Desktop.Messages;
 using System;
 using System.Security.Cryptography.X509Certificates;
 using System.Web;

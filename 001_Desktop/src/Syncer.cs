@@ -69,7 +69,7 @@ namespace Desktop
       var status = bridge.Initialize(Build.GetBaseDataPath(), Host.ApiBaseUrl, User.UserId, User.AuthToken, Build.GetApiUserAgent(), Environment.OSVersion.Version.ToString(), Host.WebBaseUrl, Host.CdnBaseUrl);
 
       // On failure the bridge is dropped and no sockets or network handler are set up.
-      if (status != ApplicationBridge.InitStatus.Success)
+      if (status != ApplicationBridge.InitStatus.OK)
       {
         return status;
       }
@@ -89,7 +89,7 @@ namespace Desktop
 
       InitializeIndexes();
 
-      return ApplicationBridge.InitStatus.Success;
+      return ApplicationBridge.InitStatus.OK;
     }
 
     private async void InitializeIndexes()

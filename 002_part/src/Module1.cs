@@ -635,14 +635,14 @@ internal partial class Module1
     /// <summary>
     /// Builds a string from _Count bytes at _Ptr, so _Ptr does not need a NUL terminator. Size
     /// (offset 16) and capacity (offset 20) are zeroed first so that _Tidy starts from known values
-    /// rather than leftover memory. assign_n then copies the bytes.
+    /// rather than leftover memory. assign then copies the bytes.
     /// </summary>
     internal static unsafe string_t* create(string_t* str, sbyte* _Ptr, size_t _Count)
     {
         *(int*)((nint)str + 16) = 0;
         *(int*)((nint)str + 20) = 0;
         _Tidy(str, false, 0u);
-        assign_n(str, _Ptr, _Count);
+        assign(str, _Ptr, _Count);
         return str;
     }
 

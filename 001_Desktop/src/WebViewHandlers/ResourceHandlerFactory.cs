@@ -11,7 +11,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using Desktop;
-using Desktop.Messages;
 using System.Linq;
 
 namespace Desktop.WebViewHandlers {
