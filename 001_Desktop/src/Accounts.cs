@@ -220,7 +220,7 @@ namespace Desktop
 			writer.Serialize(output, Instance);
 
 			output.Position = 0;
-			var bytes = output.GetBuffer();
+			var bytes = output.ToArray();
 			bytes = Protect(bytes);
 
 			File.WriteAllBytes(GetCredentialsFilePath(), bytes);

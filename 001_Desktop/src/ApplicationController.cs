@@ -230,7 +230,7 @@ namespace Desktop
 
         private static string ExtractQuipId(string file)
         {
-            foreach (var prefix in new string[] { "quip:", "quipdev:" })
+            foreach (var prefix in new string[] { "jaltetra:", "jaltetradev:" })
             {
                 if (file.StartsWith(prefix))
                 {
@@ -255,7 +255,7 @@ namespace Desktop
                     {
                         string threadId = quipId.Length == 11 ? quipId : null;
                         string folderId = quipId.Length == 12 ? quipId : null;
-                        NewWindowForSyncer(_syncers[NewWindowUser()], threadId, folderId);
+                        NewWindowForSyncer(_syncers[NewWindowUser()], threadId ?? folderId);
                     }
                     else
                     {
@@ -609,25 +609,6 @@ namespace Desktop
             syncer.WarnDatabaseWriteErrorDelegate += HandleSyncerDatabaseWriteError;
 
             _syncers[user.UserId] = syncer;
-            return ApplicationBridge.InitStatus.OK;
-        }
-
-        public bool InitializeSyncers()
-        {
-            ShutDownSyncers();
-
-            foreach (var user in Accounts.Instance.Users)
-            {
-                var initStatus = InitializeSyncer(user);
-                if (initStatus != ApplicationBridge.InitStatus.OK)
-                {
-                    ShutDownSyncers();
-
-                    HandleSyncerInitError(user, initStatus);
-                    return false;
-                }
-            }
-
             if (Accounts.Instance.Users.Any())
             {
                 if (_taskbarIcon == null)
@@ -649,6 +630,25 @@ namespace Desktop
                     _taskbarIcon.Visibility = System.Windows.Visibility.Visible;
                 }
             }
+            return ApplicationBridge.InitStatus.OK;
+        }
+
+        public bool InitializeSyncers()
+        {
+            ShutDownSyncers();
+
+            foreach (var user in Accounts.Instance.Users)
+            {
+                var initStatus = InitializeSyncer(user);
+                if (initStatus != ApplicationBridge.InitStatus.OK)
+                {
+                    ShutDownSyncers();
+
+                    HandleSyncerInitError(user, initStatus);
+                    return false;
+                }
+            }
+
             return true;
         }
 
@@ -1096,7 +1096,7 @@ namespace Desktop
             {
                 return url;
             }
-            return "--processStart Quip.exe -a " + url;
+            return "--processStart Jaltetra.exe -a " + url;
         }
 
         private void InitJumpList()
@@ -1141,7 +1141,7 @@ namespace Desktop
                 var recentTask = new JumpTask
                 {
                     Title = title,
-                    Arguments = GetApplicationArguments("quip://" + id),
+                    Arguments = GetApplicationArguments("jaltetra://" + id),
                     CustomCategory = Localization._("Recent"),
                     IconResourcePath = Assembly.GetExecutingAssembly().Location,
                     ApplicationPath = exe,
@@ -1176,14 +1176,14 @@ namespace Desktop
                 }
                 var jumpTask = (JumpTask)item;
                 string idRaw = jumpTask.Arguments.Split().Last();
-                if (!idRaw.StartsWith("quip://"))
+                if (!idRaw.StartsWith("jaltetra://"))
                 {
                     Logging.Error("Invalid arguments: " + idRaw);
                     global::Desktop.Properties.Settings.Default.Recent.Clear();
                     global::Desktop.Properties.Settings.Default.Save();
                     break;
                 }
-                removeIds.Add(idRaw.Substring("quip://".Length));
+                removeIds.Add(idRaw.Substring("jaltetra://".Length));
             }
 
             var newRecents = new List<string>();

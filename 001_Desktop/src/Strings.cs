@@ -13,7 +13,8 @@ namespace Desktop
     {
         /// <summary>
         /// Appends the arguments as escaped name=value pairs, after "?" or, when the path already
-        /// has a query, after "&amp;". Null or empty arguments leave the path as it is. Example:
+        /// has a query, after "&amp;"; arguments whose value is null are left out. Null or empty
+        /// arguments leave the path as it is. Example:
         /// "pdf/D1?s=abc" with {a: "x y"} gives "pdf/D1?s=abc&amp;a=x%20y".
         /// </summary>
         public static string AddQueryString(string path, IDictionary<string, string> args)
@@ -23,7 +24,7 @@ namespace Desktop
                 return path;
             }
 
-            var query = string.Join("&", args.Select(arg => Uri.EscapeDataString(arg.Key) + "=" + Uri.EscapeDataString(arg.Value)));
+            var query = string.Join("&", args.Where(arg => arg.Value != null).Select(arg => Uri.EscapeDataString(arg.Key) + "=" + Uri.EscapeDataString(arg.Value)));
             return path + (path.Contains("?") ? "&" : "?") + query;
         }
 
