@@ -1,44 +1,46 @@
+/*
+ * Tests of the interface-string translation. The translation table is read once per process, under
+ * the first culture that asks, so every test here runs under de-DE.
+ */
+using System;
 using System.Globalization;
 using System.Threading;
 using Xunit;
 
 namespace Desktop.Tests
 {
-    public class LocalizationTests
+    public class LocalizationTests : IDisposable
     {
-        [Fact]
-        public void EmbeddedTranslationTablesAreRead()
+        private readonly CultureInfo _culture = Thread.CurrentThread.CurrentCulture;
+
+        public LocalizationTests()
         {
-            var culture = Thread.CurrentThread.CurrentCulture;
             Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                Assert.Equal("Datei", Localization._("File"));
-                Assert.Equal("Fenster", Localization._("Window [menu bar item]"));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+        }
+
+        public void Dispose()
+        {
+            Thread.CurrentThread.CurrentCulture = _culture;
+        }
+
+        // The embedded resources (Strings_de, the caption images) are read at run time; a
+        // translation wins over the marker rule.
+        [Fact]
+        public void EmbeddedResourcesAreRead()
+        {
+            Assert.Equal(20, Properties.Resources.close_2x.Height);
+            Assert.Equal("Datei", Localization._("File"));
+            Assert.Equal("Fenster", Localization._("Window [menu bar item]"));
         }
 
         // Untranslated text loses its last [...] marker and the space before it; text without [
-        // stays whole. (Read under de-DE too: the first culture read fixes the table.)
+        // stays whole.
         [Fact]
         public void UntranslatedTextDropsTrailingMarker()
         {
-            var culture = Thread.CurrentThread.CurrentCulture;
-            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
-            try
-            {
-                Assert.Equal("Save now", Localization._("Save now [PTS 12]"));
-                Assert.Equal("Keep [a] this", Localization._("Keep [a] this [b]"));
-                Assert.Equal("Plain text", Localization._("Plain text"));
-            }
-            finally
-            {
-                Thread.CurrentThread.CurrentCulture = culture;
-            }
+            Assert.Equal("Save now", Localization._("Save now [PTS 12]"));
+            Assert.Equal("Keep [a] this", Localization._("Keep [a] this [b]"));
+            Assert.Equal("Plain text", Localization._("Plain text"));
         }
 
         // Each property replaces every %(name)s, null becomes empty, unknown placeholders stay.
