@@ -39,9 +39,6 @@ namespace Squirrel
     {
         private static readonly Regex FullPackage = new Regex(@"-(\d+(?:\.\d+){1,3})-full\.nupkg$", RegexOptions.IgnoreCase);
 
-        public string SHA1 { get; private set; }
-        public string Filename { get; private set; }
-        public long Filesize { get; private set; }
         public Version Version { get; private set; }
 
         /// <summary>
@@ -60,13 +57,7 @@ namespace Squirrel
             {
                 return null;
             }
-            return new ReleaseEntry
-            {
-                SHA1 = parts[0],
-                Filename = parts[1],
-                Filesize = size,
-                Version = UpdateManager.Normalize(Version.Parse(match.Groups[1].Value))
-            };
+            return new ReleaseEntry { Version = UpdateManager.Normalize(Version.Parse(match.Groups[1].Value)) };
         }
     }
 
