@@ -83,16 +83,18 @@ namespace Desktop.Tests
             }
         }
 
-        // A document export with no table id (the page leaves it out) still fetches the file.
+        // A document export with no table id (the page leaves it out) still fetches the file, with
+        // no separator after the secret argument.
         [Fact]
         public void ExportWithoutTableIdStillFetches()
         {
             using (var server = new LocalServer(ApiPort, request => Encoding.UTF8.GetBytes("converted")))
             {
-                var e = Export("docx", null, new Dictionary<string, string> { { "table_id", null } });
+                var e = Export("docx", "sec2", new Dictionary<string, string> { { "table_id", null } });
 
                 Assert.Null(e.Error);
                 Assert.Equal("/2/docx/D1", server.Requests[0].Url.AbsolutePath);
+                Assert.Equal("?s=sec2", server.Requests[0].Url.Query);
             }
         }
 

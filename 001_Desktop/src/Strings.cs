@@ -25,7 +25,7 @@ namespace Desktop
             }
 
             var query = string.Join("&", args.Where(arg => arg.Value != null).Select(arg => Uri.EscapeDataString(arg.Key) + "=" + Uri.EscapeDataString(arg.Value)));
-            return path + (path.Contains("?") ? "&" : "?") + query;
+            return query.Length == 0 ? path : path + (path.Contains("?") ? "&" : "?") + query;
         }
 
         public static string FromBase64Utf8(string text)
