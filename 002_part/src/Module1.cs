@@ -778,8 +778,13 @@ internal partial class Module1
     internal static unsafe request_ptr* operator_assign(request_ptr* pointer, request_ptr* _Right)
     {
         // Moves rather than copies. create on the base type swaps the pair out of _Right, so
-        // _Right ends up empty and no reference count changes.
+        // _Right ends up empty; the control block the destination held before loses its reference.
+        std._Ref_count_base* refCount = (std._Ref_count_base*)(*(int*)((nint)pointer + 4));
         create((request_ptr_base*)pointer, (request_ptr_base*)_Right);
+        if (refCount != null)
+        {
+            _Decref(refCount);
+        }
         return pointer;
     }
 
