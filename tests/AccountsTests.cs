@@ -41,17 +41,21 @@ namespace Desktop.Tests
                 notifyWebSocketUrl, employee, tester);
         }
 
-        // users.dat holds no plain text, and Load brings back the users that have a notify socket.
+        // users.dat holds no plain text and nothing after the XML, and Load brings back the users
+        // that have a notify socket.
         [Fact]
         public void UsersFileIsEncryptedAndLoadKeepsUsersWithNotifySocket()
         {
             var accounts = Accounts.Instance;
             accounts.Users.Add(NewUser("kept", "ws://docker.example:10000/notify", tester: true));
-            accounts.Users.Add(NewUser("dropped", null));
+            for (var i = 0; i < 4; i++)
+                accounts.Users.Add(NewUser("dropped-" + i, null));
             accounts.MultiAccountId = "multi-1";
             accounts.SaveState();
 
             Assert.DoesNotContain("token-kept", Encoding.UTF8.GetString(File.ReadAllBytes(UsersFile)));
+            Assert.EndsWith("</Accounts>", Encoding.UTF8.GetString(Accounts.Unprotect(File.ReadAllBytes(UsersFile))),
+                StringComparison.Ordinal);
             accounts.Clear();
             accounts.Load();
 

@@ -3,7 +3,9 @@
  * of the remembered folder the file dialogs open in.
  */
 using System;
+using System.Globalization;
 using System.IO;
+using System.Threading;
 using System.Windows.Forms;
 using Xunit;
 
@@ -38,6 +40,34 @@ namespace Desktop.Tests
             Assert.Equal(bytes, File.ReadAllBytes(path));
             File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None).Dispose();
             Assert.Equal(_dir, IoUtils.GetLastUserChosenDirectory());
+        }
+
+        // A write that fails, here on a full disk, shows the file error box instead of throwing.
+        // The box's text is translated, and the table is read under the first culture that asks:
+        // de-DE, as in LocalizationTests.
+        [Fact]
+        public void FailedWriteShowsTheFileError()
+        {
+            var culture = Thread.CurrentThread.CurrentCulture;
+            Thread.CurrentThread.CurrentCulture = new CultureInfo("de-DE");
+            string shown = null;
+            using (var closer = new System.Windows.Forms.Timer { Interval = 100 })
+            using (var dialog = new SaveFileDialog { FileName = "/dev/full" })
+            {
+                closer.Tick += (sender, e) =>
+                {
+                    foreach (Form form in Application.OpenForms)
+                    {
+                        shown = form.Text;
+                        form.Close();
+                        return;
+                    }
+                };
+                closer.Start();
+                Dialogs.SaveFile(null, dialog, new byte[] { 1, 2, 3 });
+            }
+            Thread.CurrentThread.CurrentCulture = culture;
+            Assert.Equal(Localization._("File Error"), shown);
         }
 
         // Every reserved character, wherever and however often it appears, becomes an underscore.

@@ -1614,6 +1614,7 @@ namespace Desktop
             {
                 Logging.Error("Could not acquire import lock, skipping file import.");
             }
+            mutex.Dispose();
             if (result.Any())
             {
                 Logging.Info("IMPORT: Retrieved files for import: " + String.Join(", ", result.Select(s => '"' + s + '"')));

@@ -44,7 +44,8 @@ namespace Desktop
 
 			if (paintBackground)
 			{
-				g.FillRectangle(new SolidBrush(CustomForm.ColorTitleBar), Bounds);
+				using (var brush = new SolidBrush(CustomForm.ColorTitleBar))
+					g.FillRectangle(brush, Bounds);
 			}
 
 			if (Enabled)
@@ -77,7 +78,8 @@ namespace Desktop
 		{
 			// The state background is filled even for an empty rectangle; the zero-size return
 			// below comes before the image choice, which divides by bounds.Height.
-			g.FillRectangle(new SolidBrush(state.Background), bounds);
+			using (var brush = new SolidBrush(state.Background))
+				g.FillRectangle(brush, bounds);
 
 			if (bounds.Width == 0 || bounds.Height == 0) return;
 

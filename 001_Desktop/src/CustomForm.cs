@@ -278,9 +278,9 @@ namespace Desktop
             var systemMenu = User32.GetSystemMenu(Handle, false);
             // Earlier entries are removed from the highest recorded position down, since removing
             // a lower one first would shift the later positions. Example: recorded positions 7, 8,
-            // 9 are removed as 9, 8, 7.
+            // 9 are removed as 9, 8, 7. Deleting also destroys the popup menus they hold.
             foreach (uint position in _compatibilityModePositions.Reverse<uint>())
-                User32.RemoveMenu(systemMenu, position, User32.MF_BYPOSITION);
+                User32.DeleteMenu(systemMenu, position, User32.MF_BYPOSITION);
             _compatibilityModePositions.Clear();
             _compatibilityModeActions.Clear();
             // Command ids start at 100 and keep counting across all submenus, so File with three
@@ -940,7 +940,7 @@ namespace Desktop
             // This serves the dragging of the title bar.
             if (p.Y <= _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Top)
                 return (int)NcHitTestResult.HTCAPTION;
-            if (p.X <= _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Left || p.X >= _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Right || p.Y >= _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Bottom)
+            if (p.X <= _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Left || p.X >= Width - _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Right || p.Y >= Height - _formStyle.ClientAreaPadding(_maximized, _maximizedPos).Bottom)
                 return (int)NcHitTestResult.HTBORDER;
             return (int)NcHitTestResult.HTCLIENT;
         }
@@ -1026,10 +1026,15 @@ namespace Desktop
                 e.Bounds.Width - _formStyle.BorderWidth(_maximized, _maximizedPos) * 2,
                 _formStyle.TitleHeight);
             
-            e.Graphics.FillRectangle(new SolidBrush(ColorTitleBar), titleBar);
+            using (var titleBrush = new SolidBrush(ColorTitleBar))
+                e.Graphics.FillRectangle(titleBrush, titleBar);
 
             foreach (var captionButton in _captionButtons)
                 captionButton.DrawButton(Handle, e.Graphics, _formStyle, false, e.Active);
+
+            // The clip holds its own copy of the region.
+            region.Dispose();
+            borderPen.Dispose();
         }
 
         /// <summary>
@@ -1070,6 +1075,8 @@ namespace Desktop
             finally
             {
                 User32.ReleaseDC(Handle, hdc);
+                if (region != null)
+                    region.Dispose();
             }
         }
 

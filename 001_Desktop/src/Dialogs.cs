@@ -1,7 +1,7 @@
 /*
  * Shows localized error boxes for failed downloads and for destination files that can't be opened.
  * It also writes downloaded bytes to the file chosen in a save dialog, and shows the file-open
- * error box instead when opening fails.
+ * error box instead when opening or writing fails.
  */
 using System.Windows.Forms;
 
@@ -32,18 +32,17 @@ namespace Desktop
 
         /// <summary>
         /// Opens, writes to, and closes a file.
-        /// If the file can't be opened for writing, it shows a dialog.
+        /// If the file can't be opened or written, it shows a dialog.
         /// </summary>
         public static void SaveFile(Form owner, SaveFileDialog dialog, byte[] result)
         {
             System.IO.Stream stream;
             try
             {
-                // Only IOException is turned into the error dialog. Any other exception from
-                // opening reaches the caller.
+                // A folder the user may not write to fails here as well as a file in use.
                 stream = dialog.OpenFile();
             }
-            catch (System.IO.IOException)
+            catch (System.Exception e) when (e is System.IO.IOException || e is System.UnauthorizedAccessException)
             {
                 ShowFileOpenError(owner);
                 return;
@@ -51,13 +50,16 @@ namespace Desktop
 
             try
             {
-                // Write errors are not caught here and reach the caller, but the finally block
-                // still disposes the stream first.
-                stream.Write(result, 0, result.Length);
+                // A write error, such as a full disk, may come from the write or from disposing,
+                // which writes what is still buffered; the stream is disposed either way.
+                using (stream)
+                {
+                    stream.Write(result, 0, result.Length);
+                }
             }
-            finally
+            catch (System.IO.IOException)
             {
-                stream.Dispose();
+                ShowFileOpenError(owner);
             }
         }
     }

@@ -154,6 +154,12 @@ namespace Desktop
 			{
 				components.Dispose();
 			}
+			if (disposing)
+			{
+				// A download still running when the window goes is cancelled.
+				_webClient.CancelAsync();
+				_webClient.Dispose();
+			}
 			base.Dispose(disposing);
 		}
 

@@ -1502,13 +1502,15 @@ namespace Desktop
                 {
                     var printView = new ChromiumWebBrowser(tempPath);
                     // The browser raises these events off the UI thread, so the print view is
-                    // removed from the form through BeginInvoke after the result is reported.
+                    // removed from the form through BeginInvoke after the result is reported; a
+                    // view that failed to load has nothing to print and is disposed too.
                     printView.LoadError += (loadSender, loadArgs) =>
                     {
                         printCallback(false, "Print view load error");
                         BeginInvoke((MethodInvoker)(() =>
                         {
                             Controls.Remove(printView);
+                            printView.Dispose();
                         }));
                     };
                     printView.FrameLoadEnd += (printSender, printArgs) =>

@@ -46,10 +46,12 @@ namespace Desktop
 				EditKey(@"Software\Classes", delegate(RegistryKey key)
 				{
 					// Each tree is checked first because DeleteSubKeyTree throws on a missing key.
-					if (key.OpenSubKey("Jaltetra") != null)
-						key.DeleteSubKeyTree("Jaltetra");
-					if (key.OpenSubKey("JaltetraDev") != null)
-						key.DeleteSubKeyTree("JaltetraDev");
+					using (var jaltetra = key.OpenSubKey("Jaltetra"))
+						if (jaltetra != null)
+							key.DeleteSubKeyTree("Jaltetra");
+					using (var jaltetraDev = key.OpenSubKey("JaltetraDev"))
+						if (jaltetraDev != null)
+							key.DeleteSubKeyTree("JaltetraDev");
 				});
 			}
 			catch (Exception e)

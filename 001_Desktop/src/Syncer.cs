@@ -168,6 +168,13 @@ namespace Desktop
         await Task.Run(() => { _bridge.StartUpdating(updateInbox); });
         if (WebSocket != null && _notifyWebsocket != null)
         {
+          // EnterBackground ran meanwhile and its stop may have come before this start: background
+          // mode is entered again instead of connecting the main socket.
+          if (_background)
+          {
+            EnterBackground(true);
+            return;
+          }
           WebSocket.Connect();
           _notifyWebsocket.Connect();
         }
@@ -257,6 +264,12 @@ namespace Desktop
     private async void NetworkAvailabilityChanged(NetworkAvailabilityEventArgs e)
     {
       Check.MainThread();
+
+      // The event may have been queued before ShutDown, which leaves no sockets or bridge.
+      if (_bridge == null)
+      {
+        return;
+      }
 
       if (e.IsAvailable)
       {

@@ -51,10 +51,14 @@ namespace Desktop {
     private void OnLoadError(object sender, LoadErrorEventArgs e) {
       string message = Localization._("We encountered an unexpected error. There may be a "
         + "problem with your network connection, or there may be a temporary error with the service.");
-      MessageBox.Show(this, message, Localization._("Service Error"),
-        MessageBoxButtons.OK, MessageBoxIcon.Error);
-      // Any load error ends the dialog once the message box is dismissed.
-      Close();
+      // The browser raises the event off the UI thread, so the box is shown and the form closed on
+      // the form's thread.
+      BeginInvoke(new MethodInvoker(() => {
+        MessageBox.Show(this, message, Localization._("Service Error"),
+          MessageBoxButtons.OK, MessageBoxIcon.Error);
+        // Any load error ends the dialog once the message box is dismissed.
+        Close();
+      }));
     }
   }
 }

@@ -237,8 +237,10 @@ namespace Desktop
                     Logging.Info("WEBSOCKET Heartbeat " + _url);
                     // Replacing the timer on each tick keeps 30 seconds between heartbeats.
                     StartHeartbeat(); // This resets the timer
-                    // An empty text message serves as the heartbeat.
-                    _socket.Send("");
+                    // An empty text message serves as the heartbeat, sent on a background task for
+                    // the same reason as in Send.
+                    var socket = _socket;
+                    Task.Run(() => { socket.Send(""); });
                 }
             });
         }

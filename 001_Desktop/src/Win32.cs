@@ -282,7 +282,7 @@ namespace Desktop
             public static extern int GetMenuItemCount(IntPtr hMenu);
 
             [DllImport("user32.dll")]
-            public static extern bool RemoveMenu(IntPtr hMenu, uint uPosition, uint uFlags);
+            public static extern bool DeleteMenu(IntPtr hMenu, uint uPosition, uint uFlags);
 
             [DllImport("user32.dll", CharSet = CharSet.Unicode)]
             private static extern bool AppendMenu(IntPtr hMenu, uint uFlags, IntPtr uIDNewItem, string lpNewItem);
