@@ -1,6 +1,6 @@
 /*
  * Plain stand-in (not rebuilt) for the native sync engine's message and object types that the
- * bridge helpers in 002_part/src (Module1) reach by byte offset: the API request messages, the
+ * bridge helpers in Module1*.cs reach by byte offset: the API request messages, the
  * bridge messages to and from the web app, the handler, HTTP and rollout messages, and the
  * syncer's objects. Each is an empty unmanaged value type, so that pointers to it are legal, and
  * each enum field the helpers store or read as an int is an enum with no members; the native

@@ -1,5 +1,5 @@
 /*
- * Replaces the native functions and statics that the bridge helpers in 002_part/src (Module1)
+ * Replaces the native functions and statics that the bridge helpers in Module1*.cs
  * call. The C runtime memory functions are a small working replacement: @new allocates a block
  * of the given size, delete frees it (the placement form frees nothing, as in C++), memmove copies
  * bytes with overlap allowed and abort ends the process at once. Everything else (the default

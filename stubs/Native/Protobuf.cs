@@ -1,6 +1,6 @@
 /*
  * Plain stand-in (not rebuilt) for the protobuf runtime types that the bridge helpers in
- * 002_part/src (Module1) reach by byte offset: the repeated-field base, its iterator and the
+ * Module1*.cs reach by byte offset: the repeated-field base, its iterator and the
  * renamed repeated-field types. Each is an empty unmanaged value type, so that pointers to it are
  * legal; the protobuf runtime of the native engine is absent here.
  */

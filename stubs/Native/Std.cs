@@ -1,7 +1,7 @@
 /*
  * Plain stand-in (not rebuilt) for the C++ runtime and standard library types that the bridge
- * helpers in 002_part/src (Module1) reach by byte offset: the STL templates with the arity the
- * helpers name them by, the library types the decompiler renamed, the C runtime FILE structure
+ * helpers in Module1*.cs reach by byte offset: the STL templates with the arity the
+ * helpers name them by, the library types named by short codes, the C runtime FILE structure
  * and the C++/CLI marshalling buffer. Each is an empty unmanaged value type, so that pointers to
  * it are legal; the native layouts are not rebuilt, and the native engine that owns these
  * objects is absent here.
@@ -58,7 +58,7 @@ namespace std
     internal struct codecvt_base { }
     internal struct _Nil { }
 
-    // Renamed library types named in Module1.2.cs and Module1.3.cs.
+    // Renamed library types named in Module1.SyncerMessages.cs and Module1.BridgeMessages.cs.
     internal struct bm { }
     internal struct ve { }
     internal struct xm { }
