@@ -419,16 +419,16 @@ namespace Desktop
 
         private void UpdateText()
         {
-            // The locals shadow the fields. An empty title falls back to the app's default name,
+            // An empty title falls back to the app's default name,
             // with a Dev variant on dev builds.
-            var _windowTitle = string.IsNullOrEmpty(this._windowTitle) ? (Build.IsDevBuild() ? "Quip - Dev" : "Quip") : this._windowTitle;
+            var title = string.IsNullOrEmpty(this._windowTitle) ? (Build.IsDevBuild() ? "Quip - Dev" : "Quip") : this._windowTitle;
             // The company subtitle appears only when more than one account is signed in. Example:
             // title "Plan", subtitle "Sales" and two accounts give "Plan - Sales"; with one
             // account the text is just "Plan".
-            var _windowSubtitle = Accounts.Instance.Users.Count > 1 ? this._windowSubtitle : "";
-            Text = string.IsNullOrEmpty(_windowSubtitle) ?
-               _windowTitle :
-               string.Format("{0} - {1}", _windowTitle, _windowSubtitle);
+            var subtitle = Accounts.Instance.Users.Count > 1 ? this._windowSubtitle : "";
+            Text = string.IsNullOrEmpty(subtitle) ?
+               title :
+               string.Format("{0} - {1}", title, subtitle);
         }
 
         /// <summary>
@@ -725,8 +725,7 @@ namespace Desktop
                     Logging.Info("DesktopBridgeInitialized: " + _jsOperationQueue.Count + " queued JavaScript updates");
 
                     var script = string.Format("platform.native.bridge.executeClosure(function() {{app.desktop.main({0})}})", initOptions);
-                    var task = _webView.EvaluateScriptAsync(script);
-                    task.ContinueWith((t) =>
+                    _webView.EvaluateScriptAsync(script).ContinueWith((t) =>
                     {
                         InvokeAsyncIfActive(() =>
                         {
@@ -896,10 +895,10 @@ namespace Desktop
                 _loadError = true;
 
                 var message = Localization._("We encountered an error signing you in to Quip. There may be a problem with your network connection, or there may be a temporary error with the service.");
-                var ret = MessageBox.Show(this, message, Localization._("Service Error"), MessageBoxButtons.RetryCancel, MessageBoxIcon.Error);
+                var result = MessageBox.Show(this, message, Localization._("Service Error"), MessageBoxButtons.RetryCancel, MessageBoxIcon.Error);
                 // Retry clears the error flag and reloads as a first load. Cancel closes only this
                 // window when any account exists, and otherwise exits the application.
-                if (ret == DialogResult.Retry)
+                if (result == DialogResult.Retry)
                 {
                     _loadError = false;
                     loading.Visible = true;
@@ -1164,9 +1163,8 @@ namespace Desktop
                     // with the Updates label, matching the fallback used for the empty title.
                     foreach (var window in ApplicationController.OpenWindows)
                     {
-                        var ww = window;
                         var title = string.IsNullOrEmpty(window._windowTitle) ? Localization._("Updates [menu bar item]") : window._windowTitle;
-                        contextMenu.MenuItems.Add(new MenuItem(title, (sender, e) => ww.Activate())
+                        contextMenu.MenuItems.Add(new MenuItem(title, (sender, e) => window.Activate())
                         {
                             Checked = (window == this),
                             Tag = DisableSystemMenuTag,
@@ -1387,9 +1385,8 @@ namespace Desktop
 
         private void HelpMenu_AboutQuipClick(object sender, EventArgs e)
         {
-            var aboutWindow = new About(this);
             // Opens the About dialog modally, owned by this window.
-            aboutWindow.ShowDialog();
+            new About(this).ShowDialog();
         }
 
         private void DebugMenu_CssReloadClick(object sender, EventArgs e)
@@ -1463,7 +1460,7 @@ namespace Desktop
             Logging.Info("Print: Starting printing of " + documentId);
             var authToken = Syncer == null ? null : Syncer.User.AuthToken;
             // Reports the outcome to the page when the bridge is still alive. It is also passed to
-            // Api.ConvertToFileType along with the success handler.
+            // Api.ConvertToFileType along with the completed handler.
             Action<bool, string> printCallback = (success, errorMessage) =>
             {
                 if (!string.IsNullOrEmpty(errorMessage))
@@ -1484,7 +1481,7 @@ namespace Desktop
             }
 
             var userId = Syncer.User.UserId;
-            DownloadDataCompletedEventHandler successCallback = (sender, e) =>
+            DownloadDataCompletedEventHandler completedCallback = (sender, e) =>
             {
                 if (e.Cancelled || e.Error != null)
                 {
@@ -1527,7 +1524,7 @@ namespace Desktop
 
 
             var parameters = new Dictionary<string, string> { { "auto_print", "1" } };
-            Api.ConvertToFileType(authToken, "pdf", documentId, secretPath, parameters, successCallback, printCallback);
+            Api.ConvertToFileType(authToken, "pdf", documentId, secretPath, parameters, completedCallback, printCallback);
         }
 
         private void OpenLink(string url)
@@ -1576,7 +1573,7 @@ namespace Desktop
                 return;
             }
             
-            DownloadDataCompletedEventHandler successCallback = (sender, e) =>
+            DownloadDataCompletedEventHandler completedCallback = (sender, e) =>
             {
                 InvokeAsyncIfActive(() =>
                 {
@@ -1626,7 +1623,7 @@ namespace Desktop
 
             // The table id is passed through as given and may be null.
             var parameters = new Dictionary<string, string> { { "table_id", tableId } };
-            Api.ConvertToFileType(authToken, filetype, documentId, secretPath, parameters, successCallback, exportCallback);
+            Api.ConvertToFileType(authToken, filetype, documentId, secretPath, parameters, completedCallback, exportCallback);
         }
 
         /// <summary>
@@ -1645,7 +1642,7 @@ namespace Desktop
                 return;
             }
             loading.Visible = true;
-            Action<byte[], string> successCallback = (responseBytes, errorMessage) =>
+            Action<byte[], string> importCallback = (responseBytes, errorMessage) =>
             {
                 loading.Visible = false;
                 // Any non-empty error message counts as a failure; the bridge still receives the
@@ -1661,7 +1658,7 @@ namespace Desktop
                 }
             };
 
-            Api.ImportFile(Syncer.User.AuthToken, filePath, null, successCallback);
+            Api.ImportFile(Syncer.User.AuthToken, filePath, null, importCallback);
         }
 
         /// <summary>
@@ -1675,7 +1672,7 @@ namespace Desktop
             {
                 return;
             }
-            Action<byte[], string> successCallback = (responseBytes, errorMessage) =>
+            Action<byte[], string> importCallback = (responseBytes, errorMessage) =>
             {
                 var importFailed = !string.IsNullOrEmpty(errorMessage);
                 if (importFailed)
@@ -1691,7 +1688,7 @@ namespace Desktop
             var authToken = Syncer == null ? null : Syncer.User.AuthToken;
             if (authToken == null)
             {
-                successCallback(null, "Invalid auth token");
+                importCallback(null, "Invalid auth token");
                 return;
             }
 
@@ -1701,9 +1698,9 @@ namespace Desktop
             {
                 // Example: extensions ".docx" and ".txt" give "*.docx; *.txt" as the pattern for
                 // the Supported Files filter entry.
-                var s = string.Join("; ", ApplicationController.ImportFileExtensions.Select(e => "*" + e));
+                var extensionPatterns = string.Join("; ", ApplicationController.ImportFileExtensions.Select(e => "*" + e));
 
-                var filter = String.Format("Supported Files (Quip)|{0}|All files (*.*)|*.*", s);
+                var filter = String.Format("Supported Files (Quip)|{0}|All files (*.*)|*.*", extensionPatterns);
 
                 using (var openFileDialog = new OpenFileDialog
                 {
@@ -1717,13 +1714,13 @@ namespace Desktop
                     {
                         var filePath = openFileDialog.FileName;
                         IoUtils.SetLastUserChosenDirectory(Path.GetDirectoryName(filePath));
-                        Api.ImportFile(authToken, filePath, folderId, successCallback);
+                        Api.ImportFile(authToken, filePath, folderId, importCallback);
                     }
                     else
                     {
                         // Cancelling reports null bytes with no error, so the page sees a
                         // non-failed import with no data.
-                        successCallback(null, null); // Not really an error 
+                        importCallback(null, null); // Not really an error 
                     }
                 }
             }));
@@ -1733,8 +1730,7 @@ namespace Desktop
         {
             // Sends a named operation with its numeric code to the web app; it needs a live bridge
             // and asserts success.
-            var success = _bridge.Instance.InvokeOp("OPEN_SIGNALS_BELL", 78);
-            Check.True(success);
+            Check.True(_bridge.Instance.InvokeOp("OPEN_SIGNALS_BELL", 78));
         }
 
         public void ToJsMessage(string pbliteBase64, bool blocking)
@@ -2235,14 +2231,14 @@ namespace Desktop
         {
             InvokeAsyncIfActive(() =>
             {
-                var u = new Uri(url);
+                var uri = new Uri(url);
                 // The file name comes from the "name" query parameter. The path is placed under
                 // "/2" on the API host, and the rest of the query is dropped. Example: a path
                 // "/blob/x" with query "name=a.pdf" becomes "/2/blob/x" on the API host, saved as
                 // "a.pdf".
-                var filename = HttpUtility.ParseQueryString(u.Query).Get("name");
+                var filename = HttpUtility.ParseQueryString(uri.Query).Get("name");
                 var apiHost = new Uri(Host.ApiBaseUrl);
-                var confirmUrl = new Uri(apiHost, "/2" + u.AbsolutePath).ToString();
+                var confirmUrl = new Uri(apiHost, "/2" + uri.AbsolutePath).ToString();
                 using (var downloadWindow = new DownloadWindow(Syncer.User,
                                                                DeviceVersion.Instance().GetDeviceVersion(),
                                                                confirmUrl,
