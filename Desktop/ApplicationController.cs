@@ -378,12 +378,12 @@ namespace Desktop
             {
                 Dispatcher.InvokeAsync(() =>
                 {
-                    var so = new SignOut();
-                    var result = so.ShowDialog();
+                    var signOutDialog = new SignOut();
+                    var result = signOutDialog.ShowDialog();
 
                     if (result.GetValueOrDefault() && result != null)
                     {
-                        if (so.AllAccounts)
+                        if (signOutDialog.AllAccounts)
                         {
                             DoSignOut(deleteDatabase, true);
                             ShowLogin();
@@ -856,8 +856,7 @@ namespace Desktop
             }
             uint procId;
             User32.GetWindowThreadProcessId(activatedHandle, out procId);
-            int thisProcId = Process.GetCurrentProcess().Id;
-            return procId == thisProcId;
+            return procId == Process.GetCurrentProcess().Id;
         }
 
         private static void UpgradeSettings()
@@ -1218,7 +1217,7 @@ namespace Desktop
             }
 
             recents.Add(id + "," + title);
-            global::Desktop.Properties.Settings.Default.Recent = recents.AsEnumerable().Reverse().Take(5).Reverse().ToList();
+            global::Desktop.Properties.Settings.Default.Recent = recents.AsEnumerable().Reverse().Take(MaxRecentItems).Reverse().ToList();
             global::Desktop.Properties.Settings.Default.Save();
 
             InitJumpList();
@@ -1415,7 +1414,7 @@ namespace Desktop
             }).GetAwaiter().GetResult();
         }
 
-        public static void UploadDiagnostic(Action<string> _callback)
+        public static void UploadDiagnostic(Action<string> callback)
         {
             Action<string> diagnosticCallback = delegate (string error)
             {
@@ -1427,7 +1426,7 @@ namespace Desktop
                 {
                     Logging.Info("Diagnostic report uploaded.");
                 }
-                _callback(error);
+                callback(error);
             };
 
             User activeUser = Accounts.ArbitraryUser;
