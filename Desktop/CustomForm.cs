@@ -123,7 +123,7 @@ namespace Desktop
                 // resizes from them, and a press arrives as WM_NCLBUTTONDOWN with that code for
                 // OnNonClientMouseDown to match against the bounds; EnableMenuButtons shows them
                 // later.
-                var captionButton = new CaptionButton
+                _fileButton = new CaptionButton
                 {
                     Visible = false,
                     Text = Localization._("File"),
@@ -131,13 +131,11 @@ namespace Desktop
                     Menu = Menus.File,
                     OnClick = () => ShowMenu(_fileButton)
                 };
-
-                _fileButton = captionButton;
                 _leftCaptionButtons.Add(_fileButton);
                 _captionButtons.Add(_fileButton);
             }
             {
-                var captionButton = new CaptionButton
+                _editButton = new CaptionButton
                 {
                     Visible = false,
                     Text = Localization._("Edit"),
@@ -145,13 +143,11 @@ namespace Desktop
                     Menu = Menus.Edit,
                     OnClick = () => ShowMenu(_editButton)
                 };
-
-                _editButton = captionButton;
                 _leftCaptionButtons.Add(_editButton);
                 _captionButtons.Add(_editButton);
             }
             {
-                var captionButton = new CaptionButton
+                _viewButton = new CaptionButton
                 {
                     Visible = false,
                     Text = Localization._("View"),
@@ -159,13 +155,11 @@ namespace Desktop
                     Menu = Menus.View,
                     OnClick = () => ShowMenu(_viewButton)
                 };
-
-                _viewButton = captionButton;
                 _leftCaptionButtons.Add(_viewButton);
                 _captionButtons.Add(_viewButton);
             }
             {
-                var captionButton = new CaptionButton
+                _windowButton = new CaptionButton
                 {
                     Visible = false,
                     Text = Localization._("Window [menu bar item]"),
@@ -173,13 +167,11 @@ namespace Desktop
                     Menu = Menus.Window,
                     OnClick = () => ShowMenu(_windowButton)
                 };
-
-                _windowButton = captionButton;
                 _leftCaptionButtons.Add(_windowButton);
                 _captionButtons.Add(_windowButton);
             }
             {
-                var captionButton = new CaptionButton
+                _helpButton = new CaptionButton
                 {
                     Visible = false,
                     Text = Localization._("Help"),
@@ -187,15 +179,13 @@ namespace Desktop
                     Menu = Menus.Help,
                     OnClick = () => ShowMenu(_helpButton)
                 };
-
-                _helpButton = captionButton;
                 _leftCaptionButtons.Add(_helpButton);
                 _captionButtons.Add(_helpButton);
             }
             {
                 // Only the Debug button's starting visibility depends on the account;
                 // EnableMenuButtons skips it and UpdateWindowButtons can show it later.
-                var captionButton = new CaptionButton
+                _debugButton = new CaptionButton
                 {
                     Visible = !Accounts.IsEndUser(),
                     Text = "Debug",
@@ -203,27 +193,23 @@ namespace Desktop
                     Menu = Menus.Debug,
                     OnClick = () => ShowMenu(_debugButton)
                 };
-
-                _debugButton = captionButton;
                 _leftCaptionButtons.Add(_debugButton);
                 _captionButtons.Add(_debugButton);
             }
             {
                 // Window buttons post WM_SYSCOMMAND, so the usual system handling of minimize,
                 // maximize and close runs, for close including the form's closing events.
-                var captionButton = new CaptionButton
+                _minimizeButton = new CaptionButton
                 {
                     Enabled = MinimizeBox,
                     HitTestCode = NcHitTestResult.HTMINBUTTON,
                     OnClick = () => User32.PostMessage(Handle, User32.WM_SYSCOMMAND, (IntPtr)User32.SC_MINIMIZE, IntPtr.Zero)
                 };
-
-                _minimizeButton = captionButton;
                 _rightCaptionButtons.Add(_minimizeButton);
                 _captionButtons.Add(_minimizeButton);
             }
             {
-                var captionButton = new CaptionButton
+                _maximizeButton = new CaptionButton
                 {
                     Enabled = MaximizeBox,
                     HitTestCode = NcHitTestResult.HTMAXBUTTON,
@@ -235,19 +221,15 @@ namespace Desktop
                         User32.PostMessage(Handle, User32.WM_SYSCOMMAND, (IntPtr)command, IntPtr.Zero);
                     }
                 };
-
-                _maximizeButton = captionButton;
                 _rightCaptionButtons.Add(_maximizeButton);
                 _captionButtons.Add(_maximizeButton);
             }
             {
-                var captionButton = new CaptionButton
+                _closeButton = new CaptionButton
                 {
                     HitTestCode = NcHitTestResult.HTCLOSE,
                     OnClick = () => User32.PostMessage(Handle, User32.WM_SYSCOMMAND, (IntPtr)User32.SC_CLOSE, IntPtr.Zero)
                 };
-
-                _closeButton = captionButton;
                 _rightCaptionButtons.Add(_closeButton);
                 _captionButtons.Add(_closeButton);
             }
@@ -322,13 +304,12 @@ namespace Desktop
                             User32.AppendMenu(hMenu, User32.MF_SEPARATOR, 0, string.Empty);
                         else
                         {
-                            var item = menuItem;
-                            _compatibilityModeActions[id] = item.PerformClick;
+                            _compatibilityModeActions[id] = menuItem.PerformClick;
 
                             int flags = User32.MF_STRING;
-                            if (item.Checked)
+                            if (menuItem.Checked)
                                 flags |= User32.MF_CHECKED;
-                            if (!item.Enabled)
+                            if (!menuItem.Enabled)
                                 flags |= User32.MF_GRAYED;
 
                             User32.AppendMenu(hMenu, flags, id, menuItem.Text);
@@ -425,7 +406,7 @@ namespace Desktop
             int borderWidth = Scaling.Dp2Px(3, graphics);
             int titleHeight = Scaling.Dp2Px(25, graphics);
             var buttonSize = new Size(titleHeight * 4 / 3, titleHeight);
-            var style = new FormStyle
+            return new FormStyle
             {
                 RawBorderWidth = borderWidth,
                 TitleHeight = titleHeight,
@@ -477,8 +458,6 @@ namespace Desktop
                 TitleFont = new Font("Segoe UI", 11),
                 TitlePadding = Scaling.Dp2Px(new Padding(6, 0, 6, 0), this)
             };
-
-            return style;
         }
 
         /// <summary>
@@ -517,15 +496,14 @@ namespace Desktop
                 // System commands are offered to the mirrored menu items first and then always
                 // passed on, so move, size and close keep working; ids not in the map are ignored.
                 if (msg == User32.WindowMessage.WM_SYSCOMMAND)
-                    OnCompatibilitySystemCommand(((IntPtr)m.WParam).ToInt32());
+                    OnCompatibilitySystemCommand(m.WParam.ToInt32());
 
                 base.WndProc(ref m);
                 return;
             }
 
             // Each handled message returns without the base call; handlers that need default
-            // processing call base.WndProc or DefWndProc themselves. WM_MOUSEFIRST has the same
-            // value as WM_MOUSEMOVE.
+            // processing call base.WndProc or DefWndProc themselves.
             switch (msg)
             {
                 case User32.WindowMessage.WM_CREATE:
@@ -570,7 +548,7 @@ namespace Desktop
                 case User32.WindowMessage.WM_CAPTURECHANGED:
                     WmCaptureChanged(ref m);
                     return;
-                case User32.WindowMessage.WM_MOUSEFIRST:
+                case User32.WindowMessage.WM_MOUSEMOVE:
                     WmMouseMove(ref m);
                     return;
                 case User32.WindowMessage.WM_LBUTTONUP:
@@ -702,16 +680,15 @@ namespace Desktop
                 Marshal.StructureToPtr(nccsp, m.LParam, false);
             }
 
-            m.Result = (IntPtr)0;
+            m.Result = IntPtr.Zero;
         }
 
         private void WmNcHitTest(ref Message m)
         {
             // lParam carries screen coordinates; they are made relative to the window's top-left
             // before testing.
-            var point = new Point(m.LParam.ToInt32());
-            var newPoint = PointToWindow(point);
-            m.Result = new IntPtr(OnNonClientAreaHitTest(newPoint));
+            var point = PointToWindow(new Point(m.LParam.ToInt32()));
+            m.Result = new IntPtr(OnNonClientAreaHitTest(point));
         }
 
         private void WmNcPaint(ref Message msg)
@@ -760,7 +737,7 @@ namespace Desktop
             // maximized state before the new position is applied.
             base.WndProc(ref m);
             UpdateWindowRegion();
-            m.Result = (IntPtr)0;
+            m.Result = IntPtr.Zero;
         }
 
         /// <summary>
@@ -948,8 +925,7 @@ namespace Desktop
         private void WmNcMouseMove(ref Message msg)
         {
             // Mouse moves over the frame update the hover states; the message is not passed on.
-            int lParam = msg.LParam.ToInt32();
-            var point = PointToWindow(new Point(lParam));
+            var point = PointToWindow(new Point(msg.LParam.ToInt32()));
             OnNonClientMouseMove(new MouseEventArgs(MouseButtons.None, 0, point.X, point.Y, 0));
             msg.Result = IntPtr.Zero;
         }
@@ -968,8 +944,7 @@ namespace Desktop
             // When a caption button takes the press, default processing is skipped, so neither
             // moving nor the system's own button tracking starts; any other press, such as on the
             // title bar or an edge, goes to DefWndProc for dragging and sizing.
-            int lParam = msg.LParam.ToInt32();
-            var point = PointToWindow(new Point(lParam));
+            var point = PointToWindow(new Point(msg.LParam.ToInt32()));
             var mouseEventArgs = new NonClientMouseEventArgs(MouseButtons.Left, 1, point.X, point.Y, 0, msg.WParam.ToInt32());
             OnNonClientMouseDown(mouseEventArgs);
             if (!mouseEventArgs.Handled)
@@ -1138,13 +1113,13 @@ namespace Desktop
 
         /// <summary>
         /// Lays the window buttons out from the right edge inward and the menu buttons from the
-        /// left edge onward, all at the top border offset held in x. The right pass runs over the
+        /// left edge onward, all at the top border offset held in top. The right pass runs over the
         /// list reversed, so close ends rightmost. Example: width 800, border 3 and 33 px buttons
         /// put close at 764, maximize at 731 and minimize at 698.
         /// </summary>
         private void UpdateCaptionButtonBounds(ref RECT windowRect)
         {
-            int x = _formStyle.BorderWidth(_maximized, _maximizedPos);
+            int top = _formStyle.BorderWidth(_maximized, _maximizedPos);
             int right = windowRect.Width - _formStyle.BorderWidth(_maximized, _maximizedPos);
 
             foreach (var captionButton in _rightCaptionButtons.Reverse<CaptionButton>())
@@ -1156,13 +1131,13 @@ namespace Desktop
 
                 right -= captionButton.Appearance.Size.Width;
 
-                captionButton.Bounds = new Rectangle(right, x, captionButton.Appearance.Size.Width,
+                captionButton.Bounds = new Rectangle(right, top, captionButton.Appearance.Size.Width,
                     captionButton.Appearance.Size.Height);
             }
 
-            // right2 is the left edge of the leftmost visible window button, the limit the menu
+            // windowButtonsLeft is the left edge of the leftmost visible window button, the limit the menu
             // buttons must not cross.
-            int right2 = right;
+            int windowButtonsLeft = right;
             right = _formStyle.BorderWidth(_maximized, _maximizedPos);
             using (var graphics = CreateGraphics())
             {
@@ -1179,17 +1154,17 @@ namespace Desktop
                         // of padding give 42.7, stored as 42.
                         var sizef = graphics.MeasureString(captionButton.Text, _formStyle.TitleFont, new SizeF(float.MaxValue, float.MaxValue), nativeFormat);
                         double width = sizef.Width + _formStyle.TitlePadding.Horizontal + 0.5;
-                        // A button that would reach past right2 gets zero width and takes no
+                        // A button that would reach past windowButtonsLeft gets zero width and takes no
                         // space; later buttons are still tried, so a narrower one further on may
                         // still fit. A zero-width button stays Visible, but its empty bounds never
                         // match a hit test.
-                        if (right + width > right2)
+                        if (right + width > windowButtonsLeft)
                         {
                             width = 0; // Hide the button when it doesn't fit.
                         }
 
                         captionButton.Appearance.Size.Width = (int)width;
-                        captionButton.Bounds = new Rectangle(right, x,
+                        captionButton.Bounds = new Rectangle(right, top,
                             captionButton.Appearance.Size.Width,
                             captionButton.Appearance.Size.Height);
 

@@ -69,10 +69,10 @@ namespace Desktop
 				// DownloadDataCompleted.
 				_webClient.DownloadDataAsync(new Uri(_url));
 			}
-			catch (WebException e2)
+			catch (WebException ex)
 			{
 				Close();
-				Logging.Error("BLOB Downloading " + _url + " failed: " + e2.Message);
+				Logging.Error("BLOB Downloading " + _url + " failed: " + ex.Message);
 				Dialogs.ShowDownloadError(this);
 				return;
 			}

@@ -1,10 +1,9 @@
 /*
- * The program's own Windows API declarations, written from their callers (not a stand-in): the
- * user32, kernel32, gdi32 and uxtheme functions the windows call, with the constants, structures
- * and enums they pass, at their real Windows values and layouts. The three _JALTETRA messages are
- * registered by fixed names, so every running instance gets the same ids and can post them to the
- * others with HWND_BROADCAST; ApplicationHiddenWindow receives them. User32.GetWindowText returns
- * a window's title as a string.
+ * The program's own Windows API declarations: the user32, kernel32, gdi32 and uxtheme functions
+ * the windows call, with the constants, structures and enums they pass, at their real Windows
+ * values and layouts. The three _JALTETRA messages are registered by fixed names, so every running
+ * instance gets the same ids and can post them to the others with HWND_BROADCAST;
+ * ApplicationHiddenWindow receives them. User32.GetWindowText returns a window's title as a string.
  */
 using System;
 using System.Runtime.InteropServices;
@@ -126,7 +125,7 @@ namespace Desktop
                 WM_NCMOUSEMOVE = 0x00A0,
                 WM_NCLBUTTONDOWN = 0x00A1,
                 WM_SYSCOMMAND = 0x0112,
-                WM_MOUSEFIRST = 0x0200,
+                WM_MOUSEMOVE = 0x0200,
                 WM_LBUTTONUP = 0x0202,
                 WM_CAPTURECHANGED = 0x0215,
                 WM_NCMOUSELEAVE = 0x02A2,
