@@ -43,20 +43,17 @@ namespace Desktop
 
 		public static bool IsLoggedIn()
 		{
-			var accounts = Instance;
-			return accounts.Users.Count > 0;
+			return Instance.Users.Count > 0;
 		}
 
 		public static bool HasEmployeeAccount()
 		{
-			var accounts = Instance;
-			return accounts.Users.Any(user => user.Employee);
+			return Instance.Users.Any(user => user.Employee);
 		}
 
 		public static bool HasTesterAccount()
 		{
-			var accounts = Instance;
-			return accounts.Users.Any(user => user.Tester);
+			return Instance.Users.Any(user => user.Tester);
 		}
 
 		private static readonly Lazy<Accounts> Lazy = new Lazy<Accounts>(() => new Accounts());
@@ -75,8 +72,7 @@ namespace Desktop
 		/// </summary>
 		public static User GetUser(string userId)
 		{
-			var accounts = Instance;
-			return accounts.Users.FirstOrDefault(user => user.UserId.Equals(userId));
+			return Instance.Users.FirstOrDefault(user => user.UserId.Equals(userId));
 		}
 
 		/// <summary>
@@ -125,13 +121,13 @@ namespace Desktop
 					if (cipherText != null)
 					{
 						var serializer = new XmlSerializer(typeof(Accounts));
-						Accounts access;
+						Accounts loaded;
 						using (MemoryStream m = new MemoryStream(cipherText))
 						{
-							access = (Accounts)serializer.Deserialize(m);
+							loaded = (Accounts)serializer.Deserialize(m);
 						}
-						Users = access.Users.Where(u => u.NotifyWebSocketUrl != null).ToList();
-						MultiAccountId = access.MultiAccountId;
+						Users = loaded.Users.Where(u => u.NotifyWebSocketUrl != null).ToList();
+						MultiAccountId = loaded.MultiAccountId;
 						if (Users.Any())
 						{
 							HockeyApp.HockeyClient.Current.UpdateContactInfo(Users[0].UserId,
@@ -233,8 +229,7 @@ namespace Desktop
 
 		private static string GetCredentialsFilePath()
 		{
-			var basePath = Build.GetBaseDataPath();
-			return Path.Combine(basePath, "users.dat");
+			return Path.Combine(Build.GetBaseDataPath(), "users.dat");
 		}
 
 		/// <summary>

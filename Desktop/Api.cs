@@ -23,8 +23,7 @@ namespace Desktop
 		{
 			string target = (secretPath == null) ?
 						apiCall : String.Format("{0}?s={1}", apiCall, secretPath);
-			string urlString = Host.ApiBaseUrl + "/2/" + Strings.AddQueryString(target, extraArgs);
-			return urlString;
+			return Host.ApiBaseUrl + "/2/" + Strings.AddQueryString(target, extraArgs);
 		}
 
 		private static void AddAuthorizationAndDeviceHeaders(WebClient client, string authToken)
@@ -83,10 +82,10 @@ namespace Desktop
 				return;
 			}
 
-			Uri result;
+			Uri fileUri;
 			try
 			{
-				result = new Uri(filePath);
+				fileUri = new Uri(filePath);
 			}
 			catch (UriFormatException)
 			{
@@ -94,7 +93,7 @@ namespace Desktop
 				return;
 			}
 
-			if (!result.Scheme.Equals(Uri.UriSchemeFile))
+			if (!fileUri.Scheme.Equals(Uri.UriSchemeFile))
 			{
 				callback(null, "Cannot import non-local file: " + filePath);
 				return;

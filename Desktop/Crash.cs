@@ -1,7 +1,6 @@
 /*
- * The program's own deliberate failures for the developer crash dialog, written from its callers
- * (not a stand-in): ending the process at once, failing a check the way Check does, and writing
- * through a null pointer.
+ * The program's own deliberate failures for the developer crash dialog: ending the process at once,
+ * failing a check the way Check does, and writing through a null pointer.
  */
 using System;
 using System.Runtime.InteropServices;

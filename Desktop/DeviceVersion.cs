@@ -1,9 +1,8 @@
 /*
- * The program's own device description, written from its callers (not a stand-in). Main calls
- * Init once with the app version, build number, OS version and machine make and model; every API,
- * blob and websocket request then sends GetDeviceVersion as its device-version header. The value
- * is base64 of the UTF-8 JSON of those four fields, so it stays a valid header value whatever
- * characters the make and model hold.
+ * The program's own device description. Main calls Init once with the app version, build number,
+ * OS version and machine make and model; every API, blob and websocket request then sends
+ * GetDeviceVersion as its device-version header. The value is base64 of the UTF-8 JSON of those
+ * four fields, so it stays a valid header value whatever characters the make and model hold.
  */
 using System;
 using System.Collections.Generic;

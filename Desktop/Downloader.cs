@@ -19,7 +19,7 @@ namespace Desktop
 	abstract class Downloader
 	{
 		/// <summary>
-		/// Receives the requested id and the cached file path, or null as the path when the
+		/// Receives the requested URL and the cached file path, or null as the path when the
 		/// download failed.
 		/// </summary>
 		internal delegate void Delegate(string url, string path);
@@ -83,24 +83,24 @@ namespace Desktop
 
 		protected abstract Uri MangleUrl(string url);
 
-		public void DownloadFileAsync(string id, Delegate callback)
+		public void DownloadFileAsync(string url, Delegate callback)
 		{
 			callback = callback ?? delegate { };
 
-			string path = GetFilePath (_subfolder, id);
+			string path = GetFilePath (_subfolder, url);
 
 			FileInfo info = new FileInfo(path);
 			// A zero-length file is taken as left over from an interrupted download and is removed
 			// before a new one starts.
 			if (info.Exists && info.Length > 0)
 			{
-				Trace("Already downloaded " + id + ", calling delegate.");
-				callback(id, path);
+				Trace("Already downloaded " + url + ", calling delegate.");
+				callback(url, path);
 				return;
 			}
 			else if (info.Exists)
 			{
-				Logging.Exception(new Exception("Deleting orphaned temp file for " + id + "."));
+				Logging.Exception(new Exception("Deleting orphaned temp file for " + url + "."));
 				info.Delete();
 			}
 
@@ -111,13 +111,13 @@ namespace Desktop
 				if (_pathToDelegates.ContainsKey(path))
 				{
 					_pathToDelegates[path].Add(callback);
-					Trace("Already downloading " + id + ", queueing delegate.");
+					Trace("Already downloading " + url + ", queueing delegate.");
 					return;
 				}
 				_pathToDelegates[path] = new List<Delegate> { callback };
 			}
 
-			DoDownloadFileAsync(id, path);
+			DoDownloadFileAsync(url, path);
 		}
 
 		/// <summary>
@@ -261,8 +261,8 @@ namespace Desktop
 			string secretPath = null;
 			if (uri.Query.Length > 0)
 			{
-				var qscoll = System.Web.HttpUtility.ParseQueryString(uri.Query);
-				secretPath = qscoll.Get("s");
+				var query = System.Web.HttpUtility.ParseQueryString(uri.Query);
+				secretPath = query.Get("s");
 			}
 			return GetApiBlobUrl(threadId, secretPath, hash);
 		}

@@ -40,8 +40,7 @@ namespace Desktop
         {
             get
             {
-                ResourcesType editorType = EditorType;
-                if (editorType == ResourcesType.ResourcesEmbedded)
+                if (EditorType == ResourcesType.ResourcesEmbedded)
                 {
                     return String.Format("file:///{0}", Localization.GetHtmlPath().Replace("\\", "/"));
                 }
@@ -59,8 +58,7 @@ namespace Desktop
         /// </summary>
         private static String ElementsUrl(String embeddedName, String serverPath)
         {
-            ResourcesType editorType = EditorType;
-            if (editorType == ResourcesType.ResourcesEmbedded)
+            if (EditorType == ResourcesType.ResourcesEmbedded)
             {
                 return String.Format("{0}/-/element/api/{1}", Host.WebBaseUrl, embeddedName);
             }
@@ -120,8 +118,7 @@ namespace Desktop
         {
             get
             {
-                ResourcesType editorType = EditorType;
-                if (editorType == ResourcesType.ResourcesEmbedded)
+                if (EditorType == ResourcesType.ResourcesEmbedded)
                 {
                     return "elements.example";
                 }

@@ -95,17 +95,15 @@ namespace Desktop {
         /// <returns>ImageSource</returns>
         public static ImageSource ToImageSource(System.Drawing.Icon icon) {
             // Int32Rect.Empty takes the whole icon at its own size.
-            ImageSource imageSource = Imaging.CreateBitmapSourceFromHIcon(
+            return Imaging.CreateBitmapSourceFromHIcon(
                 icon.Handle,
                 Int32Rect.Empty,
                 BitmapSizeOptions.FromEmptyOptions());
-            return imageSource;
         }
 
         public static string GetTempFolderPath(string userId) {
-            string appdir = AppDomain.CurrentDomain.BaseDirectory;
             // The result is <app base dir>\tmp\<userId>; the folder is not created here.
-            return Path.Combine(appdir, "tmp", userId);
+            return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "tmp", userId);
         }
 
         public static WebClient CreateWebClient() {

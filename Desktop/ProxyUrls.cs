@@ -35,8 +35,7 @@ namespace Desktop {
             // The absolute path replaces any path in ApiBaseUrl, and the query is dropped. For
             // example, /a/b.js on the web host becomes the API host's scheme and host followed by
             // /a/b.js.
-            Uri newUri = new Uri(hostUri, uri.AbsolutePath);
-            return newUri.ToString();
+            return new Uri(hostUri, uri.AbsolutePath).ToString();
         }
     }
 }

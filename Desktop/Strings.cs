@@ -1,6 +1,6 @@
 /*
- * The program's own string helpers, written from their callers (not a stand-in): appending query
- * arguments to a URL path, and decoding base64 text that holds UTF-8.
+ * The program's own string helpers: appending query arguments to a URL path, and decoding base64
+ * text that holds UTF-8.
  */
 using System;
 using System.Collections.Generic;

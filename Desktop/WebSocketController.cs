@@ -23,7 +23,7 @@ namespace Desktop
     public class WebSocketController
     {
         private const int ReconnectPeriodMs = 20000;
-        private const int HearbeatPeriodMs = 30000;
+        private const int HeartbeatPeriodMs = 30000;
 
         public WebSocketMessageDelegate MessageDelegate;
         public WebSocketConnectionDelegate ConnectionDelegate;
@@ -65,8 +65,7 @@ namespace Desktop
             Check.True(!_paused);
             _socket = new WebSocket(_url);
             var url = new Uri(_url);
-            string origin = url.Scheme + "://" + url.Host + ":" + url.Port;
-            this._socket.Origin = origin;
+            this._socket.Origin = url.Scheme + "://" + url.Host + ":" + url.Port;
             this._socket.SslConfiguration.EnabledSslProtocols = SslProtocols.Tls11 | SslProtocols.Tls12;
             ConfigureProxy(_socket, _url);
 
@@ -250,7 +249,7 @@ namespace Desktop
             Check.MainThread();
             // Stopping first ensures only one heartbeat timer exists.
             StopHeartbeat();
-            _heartbeatTimer = new Timer(HearbeatPeriodMs);
+            _heartbeatTimer = new Timer(HeartbeatPeriodMs);
             _heartbeatTimer.Elapsed += (Heartbeat);
             _heartbeatTimer.Enabled = true;
         }
