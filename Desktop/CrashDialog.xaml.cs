@@ -83,47 +83,37 @@ namespace Desktop
         {
             // The delegate runs on a thread-pool thread. Its exception is stored in the task and
             // rethrown on the UI thread by the await below, which then takes the async void path.
-            Task task = Task.Run(() => {
+            await Task.Run(() => {
                 throw new Exception();
             });
-
-            await task;
         }
 
         private async void OnClick_TaskTraceAssert(object sender, RoutedEventArgs e)
         {
-            Task task = Task.Run(() => {
+            await Task.Run(() => {
                 Debug.Assert(false);
             });
-
-            await task;
         }
 
         private async void OnClick_TaskAbort(object sender, RoutedEventArgs e)
         {
-            Task task = Task.Run(() => {
+            await Task.Run(() => {
                 Crash.Abort();
             });
-
-            await task;
         }
 
         private async void OnClick_TaskCheckFail(object sender, RoutedEventArgs e)
         {
-            Task task = Task.Run(() => {
+            await Task.Run(() => {
                 Crash.CheckFail();
             });
-
-            await task;
         }
 
         private async void OnClick_TaskSegfault(object sender, RoutedEventArgs e)
         {
-            Task task = Task.Run(() => {
+            await Task.Run(() => {
                 Crash.Segfault();
             });
-
-            await task;
         }
 
         /// <summary>

@@ -44,8 +44,7 @@ namespace Desktop {
             // MouseLeftButtonDown, so marking it handled stops the close button from also opening
             // a window. The parent icon is null when the bubble is not hosted in a balloon.
             CloseButton.PreviewMouseLeftButtonDown += (object sender, MouseButtonEventArgs e) => {
-                TaskbarIcon taskbarIcon = TaskbarIcon.GetParentTaskbarIcon(this);
-                taskbarIcon?.CloseBalloon();
+                TaskbarIcon.GetParentTaskbarIcon(this)?.CloseBalloon();
                 e.Handled = true; // Prevent click from passing to parent
             };
         }
@@ -60,7 +59,7 @@ namespace Desktop {
                 return;
             }
 
-            var d = new Downloader.Delegate((url, picturePath) => {
+            var onPictureDownloaded = new Downloader.Delegate((url, picturePath) => {
                 // A null path means the download produced no file, so the picture is left empty.
                 if (picturePath == null) {
                     return;
@@ -89,7 +88,7 @@ namespace Desktop {
             });
 
             // The picture URL is the CDN base, a slash, then the hash.
-            CdnDownloader.GetInstance().DownloadFileAsync(Host.CdnBaseUrl + "/" + PictureHash, d);
+            CdnDownloader.GetInstance().DownloadFileAsync(Host.CdnBaseUrl + "/" + PictureHash, onPictureDownloaded);
         }
 
         private void UserControl_MouseLeftButtonDown(object sender, MouseButtonEventArgs e) {
@@ -120,8 +119,7 @@ namespace Desktop {
                 Win32.User32.SetForegroundWindow(windowHandle);
             }
             // Close notification
-            TaskbarIcon taskbarIcon = TaskbarIcon.GetParentTaskbarIcon(this);
-            taskbarIcon?.CloseBalloon();
+            TaskbarIcon.GetParentTaskbarIcon(this)?.CloseBalloon();
         }
     }
 }

@@ -80,16 +80,16 @@ namespace Desktop {
       if (Urls.IsLoginCompleteUrl(request.Url)) {
         var uri = new Uri(request.Url);
         // The new account's credentials arrive as query parameters of the login-complete URL.
-        var qscoll = HttpUtility.ParseQueryString(uri.Query);
-        string userId = qscoll["user_id"];
-        string oauthToken = qscoll["oauth_token"];
-        string desktopFolderId = qscoll["desktop_folder_id"];
-        string webSocketUrl = qscoll["websocket_url"];
-        string notifyWebSocketUrl = qscoll["notify_websocket_url"];
-        string multiAccountId = qscoll["multi_account_id"];
+        var query = HttpUtility.ParseQueryString(uri.Query);
+        string userId = query["user_id"];
+        string oauthToken = query["oauth_token"];
+        string desktopFolderId = query["desktop_folder_id"];
+        string webSocketUrl = query["websocket_url"];
+        string notifyWebSocketUrl = query["notify_websocket_url"];
+        string multiAccountId = query["multi_account_id"];
         // Missing flags default to false.
-        bool employee = bool.Parse(qscoll["employee"] ?? "false");
-        bool tester = bool.Parse(qscoll["trusted_tester"] ?? "false");
+        bool employee = bool.Parse(query["employee"] ?? "false");
+        bool tester = bool.Parse(query["trusted_tester"] ?? "false");
         ApplicationController.Instance.Dispatcher.InvokeAsync(() => {
           if (LoginDelegate != null) {
             // The user id, token, folder id and both socket URLs are all required, and any missing
@@ -121,13 +121,13 @@ namespace Desktop {
     /// /account/login?desktop_user_id=1, does not.
     /// </summary>
     private static bool IsWebAppUrl(string method, string url) {
-      var origin = new Uri(url);
-      var host = new Uri(Host.WebBaseUrl);
+      var requestUri = new Uri(url);
+      var webBaseUri = new Uri(Host.WebBaseUrl);
       if (method == "GET" &&
-          (origin.Host == host.Host || origin.Host.EndsWith("." + host.Host))) {
-        return (origin.AbsolutePath == "/" ||
-          (origin.AbsolutePath == "/account/login" &&
-          origin.Query.Contains("desktop_user_id=") == false));
+          (requestUri.Host == webBaseUri.Host || requestUri.Host.EndsWith("." + webBaseUri.Host))) {
+        return (requestUri.AbsolutePath == "/" ||
+          (requestUri.AbsolutePath == "/account/login" &&
+          requestUri.Query.Contains("desktop_user_id=") == false));
       }
       return false;
     }

@@ -162,9 +162,9 @@ namespace Desktop.WebViewHandlers {
         options["extra_domains"] = String.Join(",", new String[] {
           Host.WebBaseUrl, Host.ApiBaseUrl });
         // Item1 is the frame's HTML and Item2 is its Content-Security-Policy header value.
-        var tuple = _syncer.GetElementFrame(options);
-        var handler = ResourceHandler.FromString(tuple.Item1);
-        handler.Headers["Content-Security-Policy"] = tuple.Item2;
+        var elementFrame = _syncer.GetElementFrame(options);
+        var handler = ResourceHandler.FromString(elementFrame.Item1);
+        handler.Headers["Content-Security-Policy"] = elementFrame.Item2;
         return handler;
       } else if (Host.IsElementsUrl(request.Url)) {
         // Other elements-host URLs are logged and left to the network.
