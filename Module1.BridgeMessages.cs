@@ -13,8 +13,8 @@ using proto.bridge;
 using proto.handlers;
 using proto.http;
 using proto.rollouts;
-using std;
 using syncer;
+using string_t = global::std.basic_string<sbyte, global::std.char_traits<sbyte>, global::std.allocator<sbyte>>;
 
 internal partial class Module1
 {
@@ -22,18 +22,18 @@ internal partial class Module1
 	/// Returns the pointer kept in the 4-byte slot at offset 88 of the Message; no presence bit is
 	/// checked, so an empty slot comes back as a null pointer.
 	/// </summary>
-	internal unsafe static bm* cna(Message* f)
+	internal unsafe static string_t* cna(Message* f)
 	{
-		return (bm*)(*(int*)((nint)f + 88));
+		return (string_t*)(*(int*)((nint)f + 88));
 	}
 
 	/// <summary>
 	/// Reads the pointer slot at offset 80 of the Document without a presence check; cnd reads the
 	/// neighbouring slot at 92 the same way.
 	/// </summary>
-	internal unsafe static bm* cnb(Document* f)
+	internal unsafe static string_t* cnb(Document* f)
 	{
-		return (bm*)(*(int*)((nint)f + 80));
+		return (string_t*)(*(int*)((nint)f + 80));
 	}
 
 	/// <summary>
@@ -46,9 +46,9 @@ internal partial class Module1
 		return ((byte)(*(int*)((nint)f + 192) >> 12) & 1) != 0;
 	}
 
-	internal unsafe static bm* cnd(Document* f)
+	internal unsafe static string_t* cnd(Document* f)
 	{
-		return (bm*)(*(int*)((nint)f + 92));
+		return (string_t*)(*(int*)((nint)f + 92));
 	}
 
 	/// <summary>
@@ -187,7 +187,7 @@ internal partial class Module1
 	/// Works on the repeated field at offset 8 through cjs and passes value with the bounds 0 and
 	/// uint.MaxValue on to ayp. No presence bit is touched.
 	/// </summary>
-	internal unsafe static void cob(LoadData_Request* f, bm* value)
+	internal unsafe static void cob(LoadData_Request* f, string_t* value)
 	{
 		ayp(cjs((RepeatedPtrFieldBase*)((nint)f + 8)), value, 0u, uint.MaxValue);
 	}
@@ -213,9 +213,9 @@ internal partial class Module1
 	/// <summary>
 	/// Returns the pointer in the slot at offset 8 of the request, unchecked.
 	/// </summary>
-	internal unsafe static bm* coe(CallHandler_Request* f)
+	internal unsafe static string_t* coe(CallHandler_Request* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
 	/// <summary>
@@ -669,29 +669,29 @@ internal partial class Module1
 	/// These FromJs sub-message readers return a stored pointer at a fixed offset with no presence
 	/// check; an empty slot yields null.
 	/// </summary>
-	internal unsafe static bm* cpz(FromJs_OpenLink* f)
+	internal unsafe static string_t* cpz(FromJs_OpenLink* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cqa(FromJs_SendTransientSections* f)
+	internal unsafe static string_t* cqa(FromJs_SendTransientSections* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
-	internal unsafe static bm* cqb(FromJs_SetActiveDocumentEditor* f)
+	internal unsafe static string_t* cqb(FromJs_SetActiveDocumentEditor* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cqc(FromJs_SetForegroundObject* f)
+	internal unsafe static string_t* cqc(FromJs_SetForegroundObject* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cqd(FromJs_SetForegroundObject* f)
+	internal unsafe static string_t* cqd(FromJs_SetForegroundObject* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
 	/// <summary>
@@ -714,14 +714,14 @@ internal partial class Module1
 		return (Session*)num2;
 	}
 
-	internal unsafe static bm* cqf(FromJs_ExportToFile* f)
+	internal unsafe static string_t* cqf(FromJs_ExportToFile* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cqg(FromJs_ExportToFile* f)
+	internal unsafe static string_t* cqg(FromJs_ExportToFile* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
 	/// <summary>
@@ -733,9 +733,9 @@ internal partial class Module1
 		return (ExportFileType)(*(int*)((nint)f + 16));
 	}
 
-	internal unsafe static bm* cqi(FromJs_ExportToFile* f)
+	internal unsafe static string_t* cqi(FromJs_ExportToFile* f)
 	{
-		return (bm*)(*(int*)((nint)f + 12));
+		return (string_t*)(*(int*)((nint)f + 12));
 	}
 
 	/// <summary>
@@ -748,34 +748,34 @@ internal partial class Module1
 		return (byte)(*(int*)((nint)f + 12) & 1) != 0;
 	}
 
-	internal unsafe static bm* cqk(FromJs_ImportFile* f)
+	internal unsafe static string_t* cqk(FromJs_ImportFile* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cql(FromJs_OpenObjectInNewWindow* f)
+	internal unsafe static string_t* cql(FromJs_OpenObjectInNewWindow* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cqm(FromJs_OpenObjectInNewWindow* f)
+	internal unsafe static string_t* cqm(FromJs_OpenObjectInNewWindow* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
-	internal unsafe static bm* cqn(FromJs_PrintDocument* f)
+	internal unsafe static string_t* cqn(FromJs_PrintDocument* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
-	internal unsafe static bm* cqo(FromJs_PrintDocument* f)
+	internal unsafe static string_t* cqo(FromJs_PrintDocument* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
-	internal unsafe static bm* cqp(FromJs_DownloadFile* f)
+	internal unsafe static string_t* cqp(FromJs_DownloadFile* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
 	/// <summary>
@@ -787,9 +787,9 @@ internal partial class Module1
 		return ((byte)(*(int*)((nint)f + 20) >> 1) & 1) != 0;
 	}
 
-	internal unsafe static bm* cqr(FromJs_DownloadFile* f)
+	internal unsafe static string_t* cqr(FromJs_DownloadFile* f)
 	{
-		return (bm*)(*(int*)((nint)f + 8));
+		return (string_t*)(*(int*)((nint)f + 8));
 	}
 
 	/// <summary>
@@ -811,9 +811,9 @@ internal partial class Module1
 		return (Message_File*)num2;
 	}
 
-	internal unsafe static bm* cqt(FromJs_SwitchAccount* f)
+	internal unsafe static string_t* cqt(FromJs_SwitchAccount* f)
 	{
-		return (bm*)(*(int*)((nint)f + 4));
+		return (string_t*)(*(int*)((nint)f + 4));
 	}
 
 	/// <summary>

@@ -10,6 +10,7 @@
 using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
+using string_t = global::std.basic_string<sbyte, global::std.char_traits<sbyte>, global::std.allocator<sbyte>>;
 
 internal unsafe partial class Module1
 {
@@ -17,9 +18,9 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// Returns the pointer held at offset 12 as it is, with no fallback object when it is zero.
 	/// </summary>
-	internal static std.bm* UserCompanyDataValue(syncer.User_CompanyData* f)
+	internal static string_t* UserCompanyDataValue(syncer.User_CompanyData* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 12);
+		return (string_t*)*(int*)((IntPtr)f + 12);
 	}
 
 	/// <summary>
@@ -51,9 +52,9 @@ internal unsafe partial class Module1
 		return (*(int*)((IntPtr)f + 40) & 0x1) != 0;
 	}
 
-	internal static std.bm* TransientSectionsValue(syncer.TransientSections* f)
+	internal static string_t* TransientSectionsValue(syncer.TransientSections* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 8);
+		return (string_t*)*(int*)((IntPtr)f + 8);
 	}
 
 	/// <summary>
@@ -167,14 +168,14 @@ internal unsafe partial class Module1
 		return (syncer.Payload*)*(int*)((IntPtr)f + 88);
 	}
 
-	internal static std.bm* NotificationMessageText(syncer.Notification_Message* f)
+	internal static string_t* NotificationMessageText(syncer.Notification_Message* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 8);
+		return (string_t*)*(int*)((IntPtr)f + 8);
 	}
 
-	internal static std.bm* NotificationId(syncer.Notification* f)
+	internal static string_t* NotificationId(syncer.Notification* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 8);
+		return (string_t*)*(int*)((IntPtr)f + 8);
 	}
 
 	internal static int NotificationNumber(syncer.Notification* f)
@@ -191,19 +192,19 @@ internal unsafe partial class Module1
 		return (syncer.Notification_Type)(*(int*)((IntPtr)f + 44));
 	}
 
-	internal static std.bm* NotificationTextA(syncer.Notification* f)
+	internal static string_t* NotificationTextA(syncer.Notification* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 20);
+		return (string_t*)*(int*)((IntPtr)f + 20);
 	}
 
-	internal static std.bm* NotificationTextB(syncer.Notification* f)
+	internal static string_t* NotificationTextB(syncer.Notification* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 24);
+		return (string_t*)*(int*)((IntPtr)f + 24);
 	}
 
-	internal static std.bm* NotificationTextC(syncer.Notification* f)
+	internal static string_t* NotificationTextC(syncer.Notification* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 28);
+		return (string_t*)*(int*)((IntPtr)f + 28);
 	}
 
 	internal static syncer.Notification_Message* NotificationMessage(syncer.Notification* f)
@@ -214,9 +215,9 @@ internal unsafe partial class Module1
 		return (syncer.Notification_Message*)result;
 	}
 
-	internal static std.bm* NotificationTextD(syncer.Notification* f)
+	internal static string_t* NotificationTextD(syncer.Notification* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 40);
+		return (string_t*)*(int*)((IntPtr)f + 40);
 	}
 
 	/// <summary>
@@ -252,9 +253,9 @@ internal unsafe partial class Module1
 	/// No setter for the text exists here; presence must be marked separately with
 	/// LogMessageSetHasText.
 	/// </summary>
-	internal static std.bm* LogMessageText(syncer.LogMessage* f)
+	internal static string_t* LogMessageText(syncer.LogMessage* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 8);
+		return (string_t*)*(int*)((IntPtr)f + 8);
 	}
 
 	internal static void LogMessageSetHasNumber(syncer.LogMessage* f)
@@ -286,9 +287,9 @@ internal unsafe partial class Module1
 		*(int*)((IntPtr)f + 44) |= 16;
 	}
 
-	internal static std.bm* LogMessageSource(syncer.LogMessage* f)
+	internal static string_t* LogMessageSource(syncer.LogMessage* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 24);
+		return (string_t*)*(int*)((IntPtr)f + 24);
 	}
 
 	internal static void LogMessageSetHasTime(syncer.LogMessage* f)
@@ -552,7 +553,7 @@ internal unsafe partial class Module1
 		*(int*)((IntPtr)f + 52) |= 32;
 	}
 
-	internal static void AddFrameRequestValue(proto.handlers.GetElementFrame_Request* f, std.bm* value)
+	internal static void AddFrameRequestValue(proto.handlers.GetElementFrame_Request* f, string_t* value)
 	{
 		// cjs is applied to the repeated field at offset 32, and its result goes to ayp with
 		// value, start 0 and count uint.MaxValue.
@@ -562,14 +563,14 @@ internal unsafe partial class Module1
 	/// <summary>
 	/// The response keeps two string pointers, at offsets 4 and 8, returned without a fallback.
 	/// </summary>
-	internal static std.bm* FrameResponseFirstText(proto.handlers.GetElementFrame_Response* f)
+	internal static string_t* FrameResponseFirstText(proto.handlers.GetElementFrame_Response* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 4);
+		return (string_t*)*(int*)((IntPtr)f + 4);
 	}
 
-	internal static std.bm* FrameResponseSecondText(proto.handlers.GetElementFrame_Response* f)
+	internal static string_t* FrameResponseSecondText(proto.handlers.GetElementFrame_Response* f)
 	{
-		return (std.bm*)*(int*)((IntPtr)f + 8);
+		return (string_t*)*(int*)((IntPtr)f + 8);
 	}
 
 	internal static syncer.Payload* SyncerResponsePayload(proto.api.SyncerResponse* f)
@@ -661,9 +662,9 @@ internal unsafe partial class Module1
 	/// Reinterprets the database address itself as a string, so the string is taken to sit at
 	/// offset 0.
 	/// </summary>
-	internal static std.bm* DatabaseText(syncer.Database* f)
+	internal static string_t* DatabaseText(syncer.Database* f)
 	{
-		return (std.bm*)f;
+		return (string_t*)f;
 	}
 
 	internal static void* DestroyDatabase(syncer.Database* f, uint A_0)
@@ -678,7 +679,7 @@ internal unsafe partial class Module1
 		return f;
 	}
 
-	internal static int CompareStrings(std.bm* f, std.bm* _Right)
+	internal static int CompareStrings(string_t* f, string_t* _Right)
 	{
 		sbyte* ptr;
 		uint num = (uint)*(int*)((IntPtr)_Right + 16);
@@ -730,24 +731,24 @@ internal unsafe partial class Module1
 		return (uint)*(int*)((IntPtr)f + 4);
 	}
 
-	internal static msclr.interop.details.yt* AllocateBuffer(msclr.interop.details.yt* f, uint _size)
+	internal static msclr.interop.details.char_buffer<sbyte>* AllocateBuffer(msclr.interop.details.char_buffer<sbyte>* f, uint _size)
 	{
 		*(int*)f = (int)dff(_size);
 		return f;
 	}
 
-	internal static void FreeBuffer(msclr.interop.details.yt* f)
+	internal static void FreeBuffer(msclr.interop.details.char_buffer<sbyte>* f)
 	{
 		// Frees through dai the pointer in the first word; after BufferRelease that word is zero.
 		dai((sbyte*)*(int*)f);
 	}
 
-	internal static sbyte* BufferGet(msclr.interop.details.yt* f)
+	internal static sbyte* BufferGet(msclr.interop.details.char_buffer<sbyte>* f)
 	{
 		return (sbyte*)*(int*)f;
 	}
 
-	internal static sbyte* BufferRelease(msclr.interop.details.yt* f)
+	internal static sbyte* BufferRelease(msclr.interop.details.char_buffer<sbyte>* f)
 	{
 		// The pointer is returned and the holder's word zeroed, so a later FreeBuffer does not
 		// reach the returned block.
@@ -768,7 +769,7 @@ internal unsafe partial class Module1
 		return *(int*)f != *(int*)x;
 	}
 
-	internal static void OpenStream(std.ve* f, std.bm* _Str, int _Mode, int _Prot)
+	internal static void OpenStream(std.ve* f, string_t* _Str, int _Mode, int _Prot)
 	{
 		sbyte* ptr = (sbyte*)_Str;
 		// Picks the character pointer by the same capacity rule as CompareStrings before passing
@@ -781,7 +782,7 @@ internal unsafe partial class Module1
 	}
 
 	[SpecialName]
-	internal static std.yf* CopyVector(std.yf* f, std.yf* _Other)
+	internal static std.yf* CopyPointer(std.yf* f, std.yf* _Other)
 	{
 		*(int*)f = 0;
 		*(int*)((IntPtr)f + 4) = 0;
@@ -791,7 +792,7 @@ internal unsafe partial class Module1
 		return f;
 	}
 
-	internal static void FreeVector(std.yf* f)
+	internal static void FreePointer(std.yf* f)
 	{
 		// Only the word at offset 4 is checked and passed to bdr; zero there means nothing is
 		// freed.
@@ -921,14 +922,14 @@ internal unsafe partial class Module1
 		caa(f);
 	}
 
-	internal static std.zr* InitVector(std.zr* f)
+	internal static std.zr* InitPointer(std.zr* f)
 	{
 		*(int*)f = 0;
 		*(int*)((IntPtr)f + 4) = 0;
 		return f;
 	}
 
-	internal static void FreeVector(std.zr* f)
+	internal static void FreePointer(std.zr* f)
 	{
 		uint num = (uint)*(int*)((IntPtr)f + 4);
 		if (num != 0)

@@ -85,13 +85,13 @@ internal unsafe partial class Module1
     internal static void deu(syncer.Database* p) => throw new NotSupportedException(NativeAbsent);
 
     // Protobuf repeated fields.
-    internal static std.bm* cjs(google.protobuf.@internal.RepeatedPtrFieldBase* field) => throw new NotSupportedException(NativeAbsent);
+    internal static string_t* cjs(google.protobuf.@internal.RepeatedPtrFieldBase* field) => throw new NotSupportedException(NativeAbsent);
     internal static syncer.LinkedAccountData* cvh(google.protobuf.@internal.RepeatedPtrFieldBase* field) => throw new NotSupportedException(NativeAbsent);
     internal static proto.bridge.LoadData_Request_BulkLoad* cvi(google.protobuf.@internal.RepeatedPtrFieldBase* field) => throw new NotSupportedException(NativeAbsent);
 
     // Renamed string, buffer, stream and container helpers.
-    internal static void ayp(std.bm* str, std.bm* right, uint pos, uint count) => throw new NotSupportedException(NativeAbsent);
-    internal static int bxw(std.bm* str, uint pos, uint count, sbyte* ptr, uint count2) => throw new NotSupportedException(NativeAbsent);
+    internal static void ayp(string_t* str, string_t* right, uint pos, uint count) => throw new NotSupportedException(NativeAbsent);
+    internal static int bxw(string_t* str, uint pos, uint count, sbyte* ptr, uint count2) => throw new NotSupportedException(NativeAbsent);
     internal static sbyte* dff(uint size) => throw new NotSupportedException(NativeAbsent);
     internal static void dai(sbyte* buffer) => throw new NotSupportedException(NativeAbsent);
     internal static void bys(std.ve* stream, sbyte* name, int mode, int prot) => throw new NotSupportedException(NativeAbsent);

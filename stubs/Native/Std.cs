@@ -58,8 +58,7 @@ namespace std
     internal struct codecvt_base { }
     internal struct _Nil { }
 
-    // Renamed library types named in Module1.SyncerMessages.cs and Module1.BridgeMessages.cs.
-    internal struct bm { }
+    // Library types named by short codes in Module1.SyncerMessages.cs and Module1.BridgeMessages.cs.
     internal struct ve { }
     internal struct xm { }
     internal struct xn { }
@@ -120,5 +119,5 @@ namespace std
 namespace msclr.interop.details
 {
     // The C++/CLI marshalling buffer.
-    internal struct yt { }
+    internal struct char_buffer<TChar> { }
 }
