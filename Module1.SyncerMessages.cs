@@ -667,12 +667,12 @@ internal unsafe partial class Module1
 		return (string_t*)f;
 	}
 
-	internal static void* DestroyDatabase(syncer.Database* f, uint A_0)
+	internal static void* DestroyDatabase(syncer.Database* f, uint flags)
 	{
-		// deu always runs; bit 0 of A_0 decides whether the memory is also released. The returned
+		// deu always runs; bit 0 of flags decides whether the memory is also released. The returned
 		// pointer equals f even after its memory is deleted.
 		deu(f);
-		if ((A_0 & 1u) != 0)
+		if ((flags & 1u) != 0)
 		{
 			delete(f);
 		}
