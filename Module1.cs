@@ -67,7 +67,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -106,7 +106,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -143,7 +143,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -180,7 +180,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -226,7 +226,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -262,7 +262,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -298,7 +298,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -334,7 +334,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -370,7 +370,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -406,7 +406,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -442,7 +442,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -478,7 +478,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -514,7 +514,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -550,7 +550,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -586,7 +586,7 @@ internal partial class Module1
             {
                 if (!constructed)
                 {
-                    delete((void*)heapPtr);
+                    delete(heapPtr);
                 }
             }
             *(int*)((nint)request + 8) = (int)version;
@@ -617,7 +617,7 @@ internal partial class Module1
         {
             if (!constructed)
             {
-                delete((void*)heapPtr);
+                delete(heapPtr);
             }
         }
         return (syncer.API*)result;
@@ -684,10 +684,10 @@ internal partial class Module1
             sbyte* end = _Ptr;
             do
             {
-                end = (sbyte*)((nint)end + 1);
+                end = end + 1;
             }
             while (*end != 0);
-            length = (uint)(int)((nint)end - (nint)_Ptr);
+            length = (uint)((nint)end - (nint)_Ptr);
         }
         return assign(str, _Ptr, length);
     }
@@ -708,10 +708,10 @@ internal partial class Module1
             sbyte* end = _Ptr;
             do
             {
-                end = (sbyte*)((nint)end + 1);
+                end = end + 1;
             }
             while (*end != 0);
-            length = (uint)(int)((nint)end - (nint)_Ptr);
+            length = (uint)((nint)end - (nint)_Ptr);
         }
         return find(str, _Ptr, _Off, length);
     }
@@ -935,9 +935,9 @@ internal partial class Module1
         // Tries to put _Meta back in three ways. The first way steps gptr back one byte. It needs
         // a byte before gptr, and either _Meta is EOF (-1) or that byte equals _Meta. The byte is
         // compared as unsigned, so byte 0xFF matches _Meta 255.
-        if (gptr((streambuf_t*)filebuf) != null && (nuint)(nint)eback((streambuf_t*)filebuf) < (nuint)(nint)gptr((streambuf_t*)filebuf))
+        if (gptr((streambuf_t*)filebuf) != null && eback((streambuf_t*)filebuf) < gptr((streambuf_t*)filebuf))
         {
-            if (_Meta == -1 || (byte)(*(sbyte*)((nint)gptr((streambuf_t*)filebuf) - 1)) == _Meta)
+            if (_Meta == -1 || (byte)(*(gptr((streambuf_t*)filebuf) - 1)) == _Meta)
             {
                 _Gndec((streambuf_t*)filebuf);
                 // On success with EOF, 0 is returned instead of -1, so the caller can tell success
@@ -958,7 +958,7 @@ internal partial class Module1
             // If ungetc fails or a facet is set, the character goes into the one-byte slot at
             // offset 68. If gptr already points at that slot there is no room, and -1 is returned.
             sbyte* backChar = (sbyte*)((nint)filebuf + 68);
-            if ((nint)gptr((streambuf_t*)filebuf) != (nint)backChar)
+            if (gptr((streambuf_t*)filebuf) != backChar)
             {
                 *backChar = (sbyte)_Meta;
                 _Set_back(filebuf);
@@ -1041,7 +1041,7 @@ internal partial class Module1
             uint length = (uint)(*(int*)((nint)_Right + 16) + 1);
             if (length != 0u)
             {
-                memmove((void*)str, (void*)_Right, length);
+                memmove(str, _Right, length);
             }
         }
         else
@@ -1062,7 +1062,7 @@ internal partial class Module1
             {
                 if (!assigned)
                 {
-                    delete((void*)target, (void*)str);
+                    delete(target, str);
                 }
             }
             *(int*)_Right = 0;
@@ -1112,7 +1112,7 @@ internal partial class Module1
             uint length = (uint)(*(int*)((nint)_Right + 16) + 1);
             if (length != 0u)
             {
-                memmove((void*)str, (void*)_Right, length << 1);
+                memmove(str, _Right, length << 1);
             }
         }
         else
@@ -1131,7 +1131,7 @@ internal partial class Module1
             {
                 if (!assigned)
                 {
-                    delete((void*)target, (void*)str);
+                    delete(target, str);
                 }
             }
             *(int*)_Right = 0;
@@ -1154,9 +1154,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Sets size and capacity to zero and leaves the buffer bytes as they are; A_0 is not read.
+    /// Sets size and capacity to zero and leaves the buffer bytes as they are; _Al is not read.
     /// </summary>
-    internal static unsafe wstring_alloc* create(wstring_alloc* value, wchar_allocator* A_0)
+    internal static unsafe wstring_alloc* create(wstring_alloc* value, wchar_allocator* _Al)
     {
         *(int*)((nint)value + 16) = 0;
         *(int*)((nint)value + 20) = 0;
@@ -1199,7 +1199,7 @@ internal partial class Module1
         *(int*)pointer = 0;
         int* refSlot = (int*)((nint)pointer + 4);
         *refSlot = 0;
-        if ((nint)pointer != (nint)_Right)
+        if (pointer != _Right)
         {
             std._Ref_count_base* refCount = (std._Ref_count_base*)(*refSlot);
             *refSlot = *(int*)((nint)_Right + 4);
@@ -1258,9 +1258,9 @@ internal partial class Module1
     }
 
     /// <summary>
-    /// Zeroes the three pointer words; A_0 is not read.
+    /// Zeroes the three pointer words; _Al is not read.
     /// </summary>
-    internal static unsafe wchar_vector_alloc* create(wchar_vector_alloc* value, wchar_allocator* A_0)
+    internal static unsafe wchar_vector_alloc* create(wchar_vector_alloc* value, wchar_allocator* _Al)
     {
         *(int*)value = 0;
         *(int*)((nint)value + 4) = 0;
@@ -1344,7 +1344,7 @@ internal partial class Module1
                 }
                 // The next link is read from the node before it is freed, because its fields
                 // cannot be read after delete.
-                delete((void*)_Rootnode);
+                delete(_Rootnode);
                 _Rootnode = node;
             }
             while (*(sbyte*)((nint)node + 13) == 0);
@@ -1464,7 +1464,7 @@ internal partial class Module1
     internal static unsafe void _Set_back(filebuf_t* filebuf)
     {
         sbyte* backChar = (sbyte*)((nint)filebuf + 68);
-        if ((nint)eback((streambuf_t*)filebuf) != (nint)backChar)
+        if (eback((streambuf_t*)filebuf) != backChar)
         {
             *(int*)((nint)filebuf + 56) = (int)eback((streambuf_t*)filebuf);
             *(int*)((nint)filebuf + 60) = (int)egptr((streambuf_t*)filebuf);
