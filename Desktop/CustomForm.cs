@@ -1135,8 +1135,8 @@ namespace Desktop
                     captionButton.Appearance.Size.Height);
             }
 
-            // windowButtonsLeft is the left edge of the leftmost visible window button, the limit the menu
-            // buttons must not cross.
+            // windowButtonsLeft is the left edge of the leftmost visible window button, the limit the
+            // menu buttons must not cross.
             int windowButtonsLeft = right;
             right = _formStyle.BorderWidth(_maximized, _maximizedPos);
             using (var graphics = CreateGraphics())
@@ -1154,8 +1154,8 @@ namespace Desktop
                         // of padding give 42.7, stored as 42.
                         var sizef = graphics.MeasureString(captionButton.Text, _formStyle.TitleFont, new SizeF(float.MaxValue, float.MaxValue), nativeFormat);
                         double width = sizef.Width + _formStyle.TitlePadding.Horizontal + 0.5;
-                        // A button that would reach past windowButtonsLeft gets zero width and takes no
-                        // space; later buttons are still tried, so a narrower one further on may
+                        // A button that would reach past windowButtonsLeft gets zero width and takes
+                        // no space; later buttons are still tried, so a narrower one further on may
                         // still fit. A zero-width button stays Visible, but its empty bounds never
                         // match a hit test.
                         if (right + width > windowButtonsLeft)

@@ -419,8 +419,7 @@ namespace Desktop
 
         private void UpdateText()
         {
-            // An empty title falls back to the app's default name,
-            // with a Dev variant on dev builds.
+            // An empty title falls back to the app's default name, with a Dev variant on dev builds.
             var title = string.IsNullOrEmpty(this._windowTitle) ? (Build.IsDevBuild() ? "Quip - Dev" : "Quip") : this._windowTitle;
             // The company subtitle appears only when more than one account is signed in. Example:
             // title "Plan", subtitle "Sales" and two accounts give "Plan - Sales"; with one

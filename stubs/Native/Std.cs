@@ -58,7 +58,8 @@ namespace std
     internal struct codecvt_base { }
     internal struct _Nil { }
 
-    // Library types named by short codes in Module1.SyncerMessages.cs and Module1.BridgeMessages.cs.
+    // Library types named by short codes in Module1.SyncerMessages.cs and
+    // Module1.BridgeMessages.cs.
     internal struct ve { }
     internal struct xm { }
     internal struct xn { }
